@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Links a scene object to its Item data.
+/// </summary>
+public class Object : MonoBehaviour
+{
+    public Item item;
+}
