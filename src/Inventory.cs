@@ -326,7 +326,7 @@ public class Inventory : MonoBehaviour
 				destroyed++;
 				slots[index].DestroyLast();
 
-				if (slots[index].Type == SlotType.Hotbar) HotBar.singleton.UpdateActiveItem();
+				if (slots[index].Type == Slot.SlotType.Hotbar) HotBar.singleton.UpdateActiveItem();
 			}
 			else index++;
 
