@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -12,13 +14,43 @@ public class Play
 
     public Play(int seed = 1)
     {
-        Random.InitState(seed);
+        UnityEngine.Random.InitState(seed);
         Host = new Host(Output);
     }
 
     public Play Run(params string[] commands)
     {
         foreach (string c in commands) Host.Run(c);
+        return this;
+    }
+
+    public static Slot[] Slots => Inventory.singleton.slots;
+    public static Transform Player => PlayerController.singleton.transform;
+    public static Item ItemOf(int id) => ItemBase.singleton.GetItem(id);
+
+    /// <summary>Turns the player to face the point, as a mouse move by its bearing.</summary>
+    public Play Face(Vector3 target)
+    {
+        Vector3 d = target - Player.position, f = Player.forward;
+        double bearing = (Mathf.Rad2Deg * (Math.Atan2(d.x, d.z) - Math.Atan2(f.x, f.z)) + 540) % 360 - 180;
+        return Run("turn " + bearing.ToString(CultureInfo.InvariantCulture) + " 0");
+    }
+
+    /// <summary>Faces the point and walks toward it until about the given distance is left.</summary>
+    public Play Approach(Vector3 target, float within)
+    {
+        Face(target);
+        Vector3 d = target - Player.position;
+        d.y = 0;
+        float seconds = (d.magnitude - within) / PlayerController.singleton.maxSpeed - 0.04f;
+        return seconds > 0 ? Run("hold W " + seconds.ToString(CultureInfo.InvariantCulture)) : this;
+    }
+
+    /// <summary>Puts items straight into a slot and lets the hotbar follow.</summary>
+    public Play Put(int slot, int id, int amount)
+    {
+        Slots[slot].AddItem(ItemOf(id), amount);
+        HotBar.singleton.UpdateActiveItem();
         return this;
     }
 

@@ -101,11 +101,12 @@ namespace UnityEngine
 
         // Activation: Awake once when first active, then OnEnable; OnDisable and stopped coroutines when deactivated.
 
+        /// <summary>The object and the descendants that follow its active state.</summary>
         static void Subtree(GameObject go, List<GameObject> list)
         {
-            if (!go.activeSelf) return;
             list.Add(go);
-            foreach (Transform child in go.transform.children.ToArray()) Subtree(child.gameObject, list);
+            foreach (Transform child in go.transform.children.ToArray())
+                if (child.gameObject.activeSelf) Subtree(child.gameObject, list);
         }
 
         internal static void ActiveChanged(GameObject go, bool was)
@@ -153,7 +154,7 @@ namespace UnityEngine
             finally { Loading = false; }
             var list = new List<GameObject>();
             foreach (GameObject go in objects.ToArray())
-                if (go.transform.parent is null && !go.destroyed) Subtree(go, list);
+                if (go.transform.parent is null && !go.destroyed && go.activeSelf) Subtree(go, list);
             Activate(list);
         }
 
