@@ -56,3 +56,18 @@ public class Play
 
     public static T Field<T>(object target, string name) => (T)SceneBuilder.Get(target, name);
 }
+
+public static class Zombies
+{
+    /// <summary>A zombie made from the scene's prefab and registered with the spawner, as Spawner.Spawn does.</summary>
+    public static ZombieHealth Place(Vector3 position, bool infected = false)
+    {
+        GameObject prefab = infected ? SceneBuilder.InfectedZombie : SceneBuilder.UsualZombie;
+        GameObject zombie = UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity);
+        Transform[] enemies = Spawner.singleton.Enemies;
+        int index = System.Array.IndexOf(enemies, null);
+        enemies[index] = zombie.transform;
+        zombie.GetComponent<ZombieHealth>().index = index;
+        return zombie.GetComponent<ZombieHealth>();
+    }
+}
