@@ -134,6 +134,7 @@ namespace UnityEngine
                 rb.force = rb.torque = Vector3.zero;
                 var own = colliders.FindAll(c => attached[c] == rb && !c.isTrigger);
                 var others = colliders.FindAll(c => attached[c] != rb && !c.isTrigger);
+                bool grounded = false;
                 for (int axis = 0; axis < 3; axis++)
                 {
                     float d = v[axis] * dt, allowed = d;
@@ -150,11 +151,17 @@ namespace UnityEngine
                                 allowed = Math.Max(allowed, Math.Min(0, ob.max[axis] - b.min[axis]));
                         }
                     }
-                    if (allowed != d) v[axis] = 0;
+                    if (allowed != d)
+                    {
+                        v[axis] = 0;
+                        grounded |= axis == 1 && d < 0;
+                    }
                     Vector3 move = Vector3.zero;
                     move[axis] = allowed;
                     rb.transform.position += move;
                 }
+                // Resting on something, it slows down as if by friction.
+                if (grounded) v = new Vector3(v.x * (1 - 4 * dt), v.y, v.z * (1 - 4 * dt));
                 rb.velocity = v;
             }
             Messages(colliders, attached, before);
