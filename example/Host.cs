@@ -91,7 +91,7 @@ public class Host
             case "ui": Click(a[1]); break;
             case "slider": SetSlider(a[1], Number(a[2])); break;
             case "toggle":
-                if (!SceneBuilder.Toggles.TryGetValue(a[1], out Toggle toggle)) throw new ArgumentException("toggles: " + string.Join(", ", SceneBuilder.Toggles.Keys));
+                if (!SceneBuilder.Toggles.TryGetValue(string.Join(" ", a.Skip(1)), out Toggle toggle)) throw new ArgumentException("toggles: " + string.Join(", ", SceneBuilder.Toggles.Keys));
                 toggle.isOn = !toggle.isOn;
                 Frames(1);
                 break;

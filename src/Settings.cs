@@ -120,6 +120,7 @@ public class Settings : MonoBehaviour
     {
         PauseMenuObject.SetActive(false);
         Panel.SetActive(true);
+        opened = true;
         Cursor.lockState = CursorLockMode.None;
         Cursor.visible = true;
         Time.timeScale = 0;

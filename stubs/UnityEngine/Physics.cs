@@ -135,6 +135,7 @@ namespace UnityEngine
                 var own = colliders.FindAll(c => attached[c] == rb && !c.isTrigger);
                 var others = colliders.FindAll(c => attached[c] != rb && !c.isTrigger);
                 bool grounded = false;
+                Depenetrate(rb, own, others, ref v);
                 for (int axis = 0; axis < 3; axis++)
                 {
                     float d = v[axis] * dt, allowed = d;
@@ -165,6 +166,34 @@ namespace UnityEngine
                 rb.velocity = v;
             }
             Messages(colliders, attached, before);
+        }
+
+        /// <summary>A body that overlaps a solid collider by less than half a unit is pushed out the shortest way.</summary>
+        static void Depenetrate(Rigidbody rb, List<Collider> own, List<Collider> others, ref Vector3 v)
+        {
+            foreach (Collider c in own)
+                foreach (Collider o in others)
+                {
+                    Box b = c.WorldBox(), ob = o.WorldBox();
+                    if (!b.Overlaps(ob, -1e-4f)) continue;
+                    int axis = 0;
+                    float depth = float.MaxValue, sign = 1;
+                    for (int i = 0; i < 3; i++)
+                    {
+                        float up = ob.max[i] - b.min[i], down = b.max[i] - ob.min[i];
+                        if (Math.Min(up, down) < depth)
+                        {
+                            depth = Math.Min(up, down);
+                            axis = i;
+                            sign = up < down ? 1 : -1;
+                        }
+                    }
+                    if (depth > 0.5f) continue;
+                    Vector3 push = Vector3.zero;
+                    push[axis] = depth * sign;
+                    rb.transform.position += push;
+                    if (v[axis] * sign < 0) v[axis] = 0;
+                }
         }
 
         static bool Side(Box b, Box o, int axis)
