@@ -157,4 +157,18 @@ public class InventoryTests
         Assert.True(box == null);
         Assert.Null(ContainerSpawner.singleton.containers[0]);
     }
+
+    [Fact]
+    public void AnEmptyContainerFarAwayBreaksOnARightClick()
+    {
+        var play = new Play().Run("wait 6.1");
+        Container container = ContainerSpawner.singleton.containers[0].GetComponent<Container>();
+        Play.Player.position = new Vector3(0, 6.4f, -30);
+        play.Run("click 1");
+        Assert.True(container != null);
+        for (int i = 0; i < 16; i++) container.Remove(i);
+        play.Run("click 1");
+        Assert.True(container == null);
+        Assert.Null(ContainerSpawner.singleton.containers[0]);
+    }
 }

@@ -18,6 +18,7 @@ public class WeaponTests
         play.Run("wait 0.1", "click 0", "wait 0.2");
         Assert.Equal("<size=30><b>7</b></size>/8", pistol.BulletCounter.text);
         Assert.Equal(60, zombie.hp);
+        Assert.InRange(zombie.transform.eulerAngles.y, 150, 210);
         Assert.False(pistol.ready);
         Assert.Equal(7, Play.Slots[20].Items.GetComponent<ItemWeapon>().BultsLeft);
         play.Run("wait 0.5");
@@ -98,6 +99,7 @@ public class WeaponTests
         Assert.Equal(7, Gun(0).bultsLeft);
         play.Run("key Alpha2", "click 0");
         Input.SetKey(KeyCode.LeftControl, false);
+        Assert.Equal(0.5f, PlayerController.singleton.speedModificator);
         Assert.Equal(30, Gun(1).bultsLeft);
         Assert.True(Gun(1).GetComponent<Animator>().GetBool("bothhandshandle"));
         play.Run("press 0 0.5");

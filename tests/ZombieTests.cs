@@ -99,9 +99,10 @@ public class ZombieTests
         var play = new Play();
         ZombieHealth zombie = Zombies.Place(new Vector3(2, 0, -2));
         zombie.transform.rotation = Quaternion.Euler(0, 315, 0);
-        play.Run("wait 3");
+        play.Run("wait 6");
         Assert.False(zombie.GetComponent<ZombieAI>().ableToSeePlayer);
         Assert.Equal(100, PlayerHealth.singleton.hp);
+        Assert.True((zombie.transform.position - new Vector3(2, 0, -2)).magnitude > 1);
     }
 
     /// <summary>Whether a fresh zombie south-east of the player, turned yaw, sees the player on its first look.</summary>
@@ -162,6 +163,7 @@ public class ZombieTests
         Assert.True(zombie.dead);
         Assert.False(zombie.anim.enabled);
         Assert.False(zombie.model.transform.Find("Head").GetComponent<Rigidbody>().isKinematic);
+        Assert.Contains(zombie.model.GetComponent<WeaponsHandler>().Weapons, w => w.transform.parent == null);
         play.Run("wait 3.4");
         Assert.True(zombie.gameObject.activeSelf);
         play.Run("wait 0.2");

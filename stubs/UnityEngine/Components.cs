@@ -179,7 +179,8 @@ namespace UnityEngine.AI
         public float speed = 3.5f;
         public float stoppingDistance;
         public Vector3 velocity { get; set; }
-        public bool pathPending => false;
+        /// <summary>True from SetDestination until the agent's next step, as a path takes a frame to find.</summary>
+        public bool pathPending { get; private set; }
         public bool hasPath { get; private set; }
         public Vector3 destination { get; private set; }
 
@@ -197,6 +198,7 @@ namespace UnityEngine.AI
         {
             destination = target;
             hasPath = true;
+            pathPending = true;
             return true;
         }
 
@@ -210,6 +212,7 @@ namespace UnityEngine.AI
         {
             foreach (NavMeshAgent a in FindObjectsOfType<NavMeshAgent>())
             {
+                a.pathPending = false;
                 if (!a.enabled || !a.hasPath) continue;
                 Vector3 d = a.destination - a.transform.position;
                 d.y = 0;

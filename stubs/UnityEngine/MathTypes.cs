@@ -94,7 +94,7 @@ namespace UnityEngine
             float m = Mathf.MoveTowards(cm, tm, maxMagnitude);
             if (angle <= maxRadians) return target.normalized * m;
             Vector3 axis = Cross(current, target);
-            if (axis.sqrMagnitude < 1e-10f) axis = Math.Abs(current.normalized.y) < 0.99f ? Cross(current, up) : Cross(current, right);
+            if (axis.sqrMagnitude < 1e-10f) axis = Math.Abs(current.normalized.y) < 0.99f ? up : right;
             return (Quaternion.AngleAxis(maxRadians * Mathf.Rad2Deg, axis.normalized) * current.normalized) * m;
         }
 
