@@ -175,12 +175,18 @@ public class ZombieTests
         Assert.True(Object.FindObjectsOfType<PickableObj>().Length > lying);
     }
 
+    /// <summary>The player, standing on the surface at the point, drops item 8 in front.</summary>
+    static Play DropItemEight(Vector3 at)
+    {
+        var play = new Play().Put(0, SceneBuilder.GapItem, 1);
+        Play.Player.position = at;
+        return play.Run("wait 0.2", "key E", "drag 0 out", "key E", "wait 2");
+    }
+
     [Fact]
     public void ItemEightDroppedByTheGapSlowsSpawningTenTimesThenStopsIt()
     {
-        var play = new Play().Put(0, SceneBuilder.GapItem, 1);
-        Play.Player.position = new Vector3(0, 6.4f, -25);
-        play.Run("wait 0.2", "key E", "drag 0 out", "key E", "wait 2");
+        var play = DropItemEight(new Vector3(0, 6.4f, -25));
         Assert.Equal(1, Spawner.singleton.n);
         play.Run("wait 3");
         Assert.InRange(Spawner.singleton.n, 0.1f, 0.6f);
@@ -193,9 +199,7 @@ public class ZombieTests
     [Fact]
     public void ItemEightDroppedFarFromTheGapChangesNothing()
     {
-        var play = new Play().Put(0, SceneBuilder.GapItem, 1);
-        Play.Player.position = new Vector3(10, 6.4f, -30);
-        play.Run("wait 0.2", "key E", "drag 0 out", "key E", "wait 14");
+        var play = DropItemEight(new Vector3(10, 6.4f, -30)).Run("wait 12");
         Assert.Equal(1, Spawner.singleton.n);
         Assert.True(Gap.singleton.Active);
     }
