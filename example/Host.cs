@@ -63,9 +63,9 @@ public class Host
         {
             Execute(a);
         }
-        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is MissingMemberException)
         {
-            output.WriteLine($"bad command '{line.Trim()}': {e.Message}. {Help}");
+            output.WriteLine($"bad command '{line.Trim()}': {e.Message.TrimEnd('.')}. {Help}");
         }
     }
 
@@ -155,7 +155,14 @@ public class Host
         MethodInfo method = type.GetMethod(parts[1], BindingFlags.Public | BindingFlags.Instance, Type.EmptyTypes) ?? throw new ArgumentException("no button method " + binding);
         var component = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(c => c.GetType() == type);
         if (component == null) throw new ArgumentException("nothing on the screen runs " + parts[0]);
-        method.Invoke(component, null);
+        try
+        {
+            method.Invoke(component, null);
+        }
+        catch (TargetInvocationException e)
+        {
+            Debug.LogException(e.InnerException);
+        }
         Frames(1);
     }
 
