@@ -21,6 +21,16 @@ public class InventoryTests
     }
 
     [Fact]
+    public void APickedUpGunKeepsItsRounds()
+    {
+        var play = new Play();
+        Play.Player.position = new Vector3(3.2f, 0, 1.2f);
+        play.Run("wait 0.5", "key Alpha1");
+        Assert.Equal(5, Play.Slots[20].Items.GetComponent<ItemWeapon>().BultsLeft);
+        Assert.Equal(5, HotBar.singleton.HandObjects[0].GetComponent<ShootWeapon>().bultsLeft);
+    }
+
+    [Fact]
     public void StacksFillUpToTheirLimitThenTheNextSlot()
     {
         new Play();
