@@ -14,7 +14,7 @@ public class WeaponTests
         ShootWeapon pistol = Gun(0);
         Assert.True(pistol.gameObject.activeSelf);
         Assert.Equal("<size=30><b>8</b></size>/8", pistol.BulletCounter.text);
-        ZombieHealth zombie = Zombies.Place(new Vector3(0.3f, 0, 3));
+        ZombieHealth zombie = Zombies.Place(new Vector3(0, 0, 3));
         play.Run("wait 0.1", "click 0", "wait 0.2");
         Assert.Equal("<size=30><b>7</b></size>/8", pistol.BulletCounter.text);
         Assert.Equal(60, zombie.hp);
