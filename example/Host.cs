@@ -212,7 +212,7 @@ public class Host
         s.AppendLine("panels: " + string.Join(", ", Enumerable.Range(0, canvas.childCount).Select(canvas.GetChild).Where(c => c.gameObject.activeSelf && c.childCount > 0 && !c.name.EndsWith(" items")).Select(c => c.name)));
         foreach (var graphic in UnityEngine.Object.FindObjectsOfType<Graphic>())
         {
-            if (!Under(graphic.transform, "Canvas") || graphic.GetComponentInParentItem()) continue;
+            if (!Under(graphic.transform, "Canvas") || graphic.InItemCopy()) continue;
             string text = graphic is TextMeshProUGUI tmp ? tmp.text : graphic is Text t ? t.text : null;
             if (text != null && text.Length > 0) s.AppendLine($"  {Path(graphic.transform)}: {text}");
         }
@@ -258,7 +258,7 @@ public class Host
 static class GraphicExtensions
 {
     /// <summary>True for the amount texts of item copies, which the slots list already shows.</summary>
-    public static bool GetComponentInParentItem(this Graphic g)
+    public static bool InItemCopy(this Graphic g)
     {
         for (Transform t = g.transform.parent; t != null; t = t.parent)
             if (t.GetComponent<Item>() != null) return true;

@@ -29,25 +29,13 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public int playCount { get; private set; }
-        public void Play()
-        {
-            isPlaying = true;
-            playCount++;
-        }
-        public void Stop() => isPlaying = false;
+        public void Play() => isPlaying = true;
     }
 
     public class AudioSource : Behaviour
     {
-        public bool isPlaying { get; private set; }
         public int playCount { get; private set; }
-        public void Play()
-        {
-            isPlaying = true;
-            playCount++;
-        }
-        public void Stop() => isPlaying = false;
+        public void Play() => playCount++;
     }
 
     public class AudioListener : Behaviour { }

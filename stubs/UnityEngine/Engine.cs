@@ -410,11 +410,8 @@ namespace UnityEngine
         internal static double time_, unscaled;
         public static float timeScale = 1;
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime => Engine.FrameTime;
         public static float time => (float)time_;
         public static double timeAsDouble => time_;
-        public static float unscaledTime => (float)unscaled;
-        public static float realtimeSinceStartup => (float)unscaled;
         public static int frameCount { get; internal set; }
     }
 }

@@ -109,18 +109,6 @@ namespace UnityEngine
             return component != null;
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (Transform child in transform)
-            {
-                T found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null) return found;
-            }
-            return default;
-        }
-
         public bool CompareTag(string t) => tag == t;
 
         /// <summary>Calls the named method on every script of this object, as Unity's messages do.</summary>
@@ -148,7 +136,6 @@ namespace UnityEngine
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public bool CompareTag(string t) => gameObject.CompareTag(t);
     }
 
@@ -186,7 +173,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.owner == this && ReferenceEquals(c.root, routine));
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.owner == this && c.methodName == methodName);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
 
         /// <summary>Calls the method after time, then every repeatRate seconds of scaled time.</summary>
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>

@@ -20,7 +20,6 @@ namespace UnityEngine
         public Vector3 localScale { get { return localScl; } set { localScl = value; } }
 
         public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
-        public Transform root => parentTransform is null ? this : parentTransform.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
