@@ -138,7 +138,7 @@ public class Craft : MonoBehaviour
 
     public void DoCraft(CraftingTable.Type type, bool craftall)
     {
-        if (CraftingManager.singleton.CurrentTool.type == CraftingTable.Type.CraftingTable)
+        if (type == CraftingTable.Type.CraftingTable)
         {
             craftable = CheckCraftable(type, out int CraftableRecipeIndex);
             if (craftable)
@@ -182,7 +182,7 @@ public class Craft : MonoBehaviour
             if (CheckCraftable(type, out CraftableRecipeIndex) && CTOutputSlot.Empty)
                 ShowCraft(type);
         }
-        else if (CraftingManager.singleton.CurrentTool.type == CraftingTable.Type.BlustFurnace)
+        else if (type == CraftingTable.Type.BlustFurnace)
         {
             craftable = CheckCraftable(type, out int CraftableRecipeIndex);
             if (craftable)

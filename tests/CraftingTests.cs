@@ -116,6 +116,17 @@ public class CraftingTests
     }
 
     [Fact]
+    public void TheFurnaceSmeltsItsOwnInputsWhileTheTableIsOpen()
+    {
+        var play = AtTheFurnace((0, 2), (1, 2), (SceneBuilder.Fuel, 2), (SceneBuilder.Pistol, 1)).Run("drag 0 48", "drag 1 49", "drag 2 50", "key E");
+        play.Approach(new Vector3(4, 0, 0), 2).Run("click 1", "drag 3 43", "wait 5.2");
+        Assert.True(CraftingManager.singleton.CraftingTablePanel.activeSelf);
+        Assert.Equal(SceneBuilder.Pistol, Play.Slots[43].Items.ID);
+        Assert.Equal(1, Play.Slots[48].amount);
+        Assert.Equal(2, Craft.singleton.BFOutputSlot.Items.ID);
+    }
+
+    [Fact]
     public void WithoutFuelOrWithTheFuelTakenAwayNothingIsSmelted()
     {
         var play = AtTheFurnace((19, 2), (1, 5), (SceneBuilder.Fuel, 3)).Run("drag 0 48", "drag 1 50", "wait 6");
