@@ -46,6 +46,13 @@ public partial class Item : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
         pickable.ItemID = ID;
         pickable.Amount = all ? slot.amount : 1;
         pickable.JustDropped = true;
+        // A gun keeps its rounds and ready state for PlayerPickTrigger to read back.
+        if (TryGetComponent(out ItemWeapon weapon))
+        {
+            ShootWeapon gun = dropped.GetComponent<ShootWeapon>();
+            gun.bultsLeft = weapon.BultsLeft;
+            gun.ready = weapon.ready;
+        }
         if (all) slot.HardClear();
         else slot.DestroyLast();
     }

@@ -21,12 +21,16 @@ public class InventoryTests
     }
 
     [Fact]
-    public void APickedUpGunKeepsItsRounds()
+    public void APickedUpGunKeepsItsRoundsAndADroppedOneToo()
     {
         var play = new Play();
         Play.Player.position = new Vector3(3.2f, 0, 1.2f);
         play.Run("wait 0.5", "key Alpha1");
         Assert.Equal(5, Play.Slots[20].Items.GetComponent<ItemWeapon>().BultsLeft);
+        Assert.Equal(5, HotBar.singleton.HandObjects[0].GetComponent<ShootWeapon>().bultsLeft);
+        play.Run("key E", "drag 20 out", "key E", "wait 1");
+        PickableObj dropped = System.Array.Find(Object.FindObjectsOfType<PickableObj>(), p => p.ItemID == SceneBuilder.Pistol);
+        play.Approach(dropped.transform.position, 0.2f).Run("wait 0.5", "key Alpha1");
         Assert.Equal(5, HotBar.singleton.HandObjects[0].GetComponent<ShootWeapon>().bultsLeft);
     }
 
