@@ -50,6 +50,15 @@ public class WeaponTests
     }
 
     [Fact]
+    public void ABulletHitsOnlyTheFirstBodyPartItMeets()
+    {
+        var play = new Play().Put(20, SceneBuilder.Pistol, 1).Run("key Alpha1", "wait 0.1", "turn 0 8");
+        ZombieHealth zombie = Zombies.Place(new Vector3(0, 0, 1.5f));
+        play.Run("wait 0.1", "click 0", "wait 0.2");
+        Assert.Equal(60, zombie.hp);
+    }
+
+    [Fact]
     public void HeadShotsCountDoubleAndSeenPlayersTakeNoStealthBonus()
     {
         var play = new Play();
@@ -74,7 +83,9 @@ public class WeaponTests
     [Fact]
     public void BulletDamageFallsOffEverySecondWithinItsLimits()
     {
-        var play = new Play().Put(20, SceneBuilder.Pistol, 1).Run("key Alpha1", "turn 0 80", "click 0");
+        var play = new Play().Put(20, SceneBuilder.Pistol, 1);
+        Play.Player.position = new Vector3(0, 6.4f, -30);
+        play.Run("key Alpha1", "turn 0 80", "click 0");
         BulletScript bullet = Object.FindObjectsOfType<BulletScript>().Single();
         Assert.Equal(20, bullet.CurrentDamage);
         play.Run("wait 1.1");

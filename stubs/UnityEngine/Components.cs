@@ -166,7 +166,9 @@ namespace UnityEngine.AI
     {
         public float speed = 3.5f;
         public float stoppingDistance;
-        public Vector3 velocity { get; set; }
+        Vector3 currentVelocity;
+        /// <summary>Zero while the agent is disabled or its object inactive, as it then leaves the navigation.</summary>
+        public Vector3 velocity { get { return isActiveAndEnabled ? currentVelocity : Vector3.zero; } set { currentVelocity = value; } }
         /// <summary>True from SetDestination until the agent's next step, as a path takes a frame to find.</summary>
         public bool pathPending { get; private set; }
         public bool hasPath { get; private set; }

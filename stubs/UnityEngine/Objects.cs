@@ -111,11 +111,11 @@ namespace UnityEngine
 
         public bool CompareTag(string t) => tag == t;
 
-        /// <summary>Calls the named method on every script of this object, as Unity's messages do.</summary>
+        /// <summary>Calls the named method on every script of this object, as Unity's messages do; an inactive object gets none.</summary>
         public void SendMessage(string methodName, object value = null)
         {
             foreach (Component c in components.ToArray())
-                Engine.Call(c, methodName, value);
+                if (activeInHierarchy) Engine.Call(c, methodName, value);
         }
 
         /// <summary>An active object by name.</summary>
