@@ -55,7 +55,9 @@ public class PlayerTests
         Play.Player.position = new Vector3(6, 0, 5.5f);
         play.Run("wait 0.1", "hold W 0.5");
         Assert.True(Position.y > 0.8f);
-        play.Run("wait 2");
+        play.Run("hold W 4");
+        Assert.True(Position.y + 1.8f < 6.4f);
+        play.Run("wait 3");
         Assert.Equal(0, Position.y, 2);
     }
 

@@ -13,10 +13,10 @@ public class TradeTests
         var play = new Play().Run("click 1");
         Assert.True(VendorManager.singleton.opened);
         Assert.Equal(0, Time.timeScale);
-        Assert.Equal(5, VendorManager.singleton.allTransaction.Count);
+        Assert.Equal(6, VendorManager.singleton.allTransaction.Count);
         Assert.Contains("health kit for 20", play.Host.Screen());
         play.Run("scroll -1");
-        Assert.Equal(26, Play.Field<RectTransform>(VendorManager.singleton, "Mask").localPosition.y);
+        Assert.Equal(54, Play.Field<RectTransform>(VendorManager.singleton, "Mask").localPosition.y);
         play.Run("trade 3");
         Assert.Equal(80, Balance);
         Assert.Equal(SceneBuilder.HealKit, Play.Slots[0].Items.ID);

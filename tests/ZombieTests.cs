@@ -34,6 +34,14 @@ public class ZombieTests
     }
 
     [Fact]
+    public void BesideTheBunkerNoZombieSpawnsBelowTheSurface()
+    {
+        new Play().Run("turn 180 0", "hold W 1.6", "wait 1.2");
+        Assert.False(Lift.singleton.IsInBunker);
+        for (int i = 0; i < 1000; i++) Assert.True(Spawner.singleton.GetPosition().y > 6);
+    }
+
+    [Fact]
     public void NoSpawnWhenEnoughZombiesAreNear()
     {
         OutOfTheBunker();
