@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using TMPro;
 using UnityEngine;
@@ -43,7 +42,7 @@ public class Host
         Frames(1);
     }
 
-    public const string Help = "commands: wait S | key K | hold K S | click B | press B S | turn X Y | scroll V | drag A B | drag A out | ui Component.Method | slider Name V | toggle Name | trade N | mousedrag X | screen | world | help";
+    public const string Help = "commands: wait S | key K | hold K[+K...] S [command] | click B | press B S | turn X Y | scroll V | drag A B | drag A out | ui Component.Method | slider Name V | toggle Name | trade N | mousedrag X | screen | world | help";
 
     public void Frames(int count)
     {
@@ -74,10 +73,10 @@ public class Host
         switch (a[0])
         {
             case "wait": Seconds(Number(a[1])); break;
-            case "key": Press(Enum.Parse<KeyCode>(a[1], true), 0); break;
-            case "hold": Press(Enum.Parse<KeyCode>(a[1], true), Number(a[2])); break;
-            case "click": Press(KeyCode.Mouse0 + Button(a[1]), 0); break;
-            case "press": Press(KeyCode.Mouse0 + Button(a[1]), Number(a[2])); break;
+            case "key": Press(0, new[] { Enum.Parse<KeyCode>(a[1], true) }); break;
+            case "hold": Press(Number(a[2]), a[1].Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray(), a.Skip(3).ToArray()); break;
+            case "click": Press(0, new[] { KeyCode.Mouse0 + Button(a[1]) }); break;
+            case "press": Press(Number(a[2]), new[] { KeyCode.Mouse0 + Button(a[1]) }); break;
             case "turn":
                 Input.SetAxis("Mouse X", Number(a[1]));
                 Input.SetAxis("Mouse Y", Number(a[2]));
@@ -90,11 +89,7 @@ public class Host
             case "drag": Drag(int.Parse(a[1]), a[2]); break;
             case "ui": Click(a[1]); break;
             case "slider": SetSlider(a[1], Number(a[2])); break;
-            case "toggle":
-                if (!SceneBuilder.Toggles.TryGetValue(string.Join(" ", a.Skip(1)), out Toggle toggle)) throw new ArgumentException("toggles: " + string.Join(", ", SceneBuilder.Toggles.Keys));
-                toggle.isOn = !toggle.isOn;
-                Frames(1);
-                break;
+            case "toggle": Toggle(string.Join(" ", a.Skip(1))); break;
             case "trade": Trade(int.Parse(a[1])); break;
             case "mousedrag": MouseDrag(Number(a[1])); break;
             case "screen": output.Write(Screen()); break;
@@ -111,12 +106,21 @@ public class Host
         return button;
     }
 
-    void Press(KeyCode key, float seconds)
+    /// <summary>Holds the keys for a frame and the seconds, runs the command given after them while they
+    /// are still held, then lets go.</summary>
+    void Press(float seconds, KeyCode[] keys, string[] then = null)
     {
-        Input.SetKey(key, true);
-        Frames(1);
-        Seconds(seconds);
-        Input.SetKey(key, false);
+        foreach (KeyCode key in keys) Input.SetKey(key, true);
+        try
+        {
+            Frames(1);
+            Seconds(seconds);
+            if (then != null && then.Length > 0) Execute(then);
+        }
+        finally
+        {
+            foreach (KeyCode key in keys) Input.SetKey(key, false);
+        }
         Frames(1);
     }
 
@@ -147,21 +151,22 @@ public class Host
         Frames(1);
     }
 
-    /// <summary>Clicks the menu button bound to Component.Method.</summary>
+    /// <summary>Clicks the button on the screen that is bound to Component.Method.</summary>
     void Click(string binding)
     {
-        string[] parts = binding.Split('.');
-        Type type = typeof(Item).Assembly.GetType(parts[0]) ?? throw new ArgumentException("no component " + parts[0]);
-        MethodInfo method = type.GetMethod(parts[1], BindingFlags.Public | BindingFlags.Instance, Type.EmptyTypes) ?? throw new ArgumentException("no button method " + binding);
-        var component = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(c => c.GetType() == type);
-        if (component == null) throw new ArgumentException("nothing on the screen runs " + parts[0]);
+        Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == binding);
+        if (button == null)
+        {
+            output.WriteLine($"button {binding} is not on the screen");
+            return;
+        }
         try
         {
-            method.Invoke(component, null);
+            button.onClick.Invoke();
         }
-        catch (TargetInvocationException e)
+        catch (Exception e)
         {
-            Debug.LogException(e.InnerException);
+            Debug.LogException(e);
         }
         Frames(1);
     }
@@ -169,7 +174,24 @@ public class Host
     void SetSlider(string name, float value)
     {
         if (!(SceneBuilder.Get(Settings.singleton, name) is Slider slider)) throw new ArgumentException(name + " is not a slider");
+        if (!slider.gameObject.activeInHierarchy)
+        {
+            output.WriteLine($"slider {name} is not on the screen");
+            return;
+        }
         slider.value = value;
+        Frames(1);
+    }
+
+    void Toggle(string name)
+    {
+        if (!SceneBuilder.Toggles.TryGetValue(name, out Toggle toggle)) throw new ArgumentException("toggles: " + string.Join(", ", SceneBuilder.Toggles.Keys));
+        if (!toggle.gameObject.activeInHierarchy)
+        {
+            output.WriteLine($"toggle {name} is not on the screen");
+            return;
+        }
+        toggle.isOn = !toggle.isOn;
         Frames(1);
     }
 
@@ -203,13 +225,16 @@ public class Host
 
     static bool Under(Transform t, string name) => t != null && (t.name == name || Under(t.parent, name));
 
-    /// <summary>The open panels, every shown text, the filled slots and the time scale.</summary>
+    /// <summary>The open panels and their buttons, every shown text, the filled slots, the time scale, the
+    /// object in hand, the player's model, the compass and the map.</summary>
     public string Screen()
     {
         var s = new StringBuilder();
         Transform canvas = SceneBuilder.Canvas.transform;
         s.AppendLine($"time scale {Time.timeScale}");
         s.AppendLine("panels: " + string.Join(", ", Enumerable.Range(0, canvas.childCount).Select(canvas.GetChild).Where(c => c.gameObject.activeSelf && c.childCount > 0 && !c.name.EndsWith(" items")).Select(c => c.name)));
+        string buttons = string.Join(", ", UnityEngine.Object.FindObjectsOfType<Button>().Select(b => b.name));
+        if (buttons.Length > 0) s.AppendLine("buttons: " + buttons);
         foreach (var graphic in UnityEngine.Object.FindObjectsOfType<Graphic>())
         {
             if (!Under(graphic.transform, "Canvas") || graphic.InItemCopy()) continue;
@@ -224,7 +249,24 @@ public class Host
             string shown = slots[i].gameObject.activeInHierarchy ? "" : " (hidden)";
             s.AppendLine($"  slot {i} {slots[i].Type} {slots[i].localID}: Item {slots[i].Items.ID} x{slots[i].amount}{held}{shown}");
         }
+        Item.Object hand = HotBar.singleton.HandObjects.FirstOrDefault(h => h.gameObject.activeInHierarchy);
+        if (hand != null) s.AppendLine("in hand: " + hand.name + HandState(hand));
+        GameObject model = Inventory.singleton.playerViz;
+        if (model.activeInHierarchy) s.AppendLine($"player model turned {Mathf.RoundToInt(model.transform.localEulerAngles.y)}");
+        Transform arrows = UnityEngine.Object.FindObjectOfType<Compass>().transform.Find("Arrows");
+        s.AppendLine("compass: " + string.Join(", ", arrows.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name)));
+        Material map = UnityEngine.Object.FindObjectOfType<Map>().GetComponent<MeshRenderer>().material;
+        s.AppendLine("map: " + (map == null ? "blank" : "shows " + map.name));
         return s.ToString();
+    }
+
+    /// <summary>A gun's reload bar, aim and lowered pose, or a flashlight's light.</summary>
+    static string HandState(Item.Object hand)
+    {
+        if (hand.TryGetComponent(out ShootWeapon gun))
+            return $", reload bar {Mathf.RoundToInt(100 * gun.LoadingTransform.localScale.x / gun.OriginLoadingLength)}%" + (gun.aim ? ", aimed" : "") + (hand.GetComponent<Animator>().GetBool("bothhandshandle") ? ", lowered" : "");
+        Transform light = hand.transform.Find("Light");
+        return light == null ? "" : light.gameObject.activeSelf ? ", light on" : ", light off";
     }
 
     static float Bearing(Transform from, Vector3 to)
@@ -239,7 +281,9 @@ public class Host
     {
         var s = new StringBuilder();
         Transform player = PlayerController.singleton.transform;
-        s.AppendLine($"player at {player.position}, heading {Mathf.RoundToInt(player.eulerAngles.y)}, hp {PlayerHealth.singleton.hp}, {(Lift.singleton.IsInBunker ? "in the bunker" : "out of the bunker")}");
+        int pitch = Mathf.RoundToInt(PlayerController.singleton.playerCameraParent.localEulerAngles.x) % 360;
+        string look = pitch > 180 ? $"{360 - pitch} up" : pitch > 0 ? $"{pitch} down" : "level";
+        s.AppendLine($"player at {player.position}, heading {Mathf.RoundToInt(player.eulerAngles.y)}, looking {look}, hp {PlayerHealth.singleton.hp}, feed {UnityEngine.Object.FindObjectOfType<Feed>().feed}, {(Lift.singleton.IsInBunker ? "in the bunker" : "out of the bunker")}");
         foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject))
         {
             if (go.name.StartsWith("Ground") || go.name == "Canvas" || go.name == "Managers" || go.name == "ItemBase" || go == player.gameObject || go.name == "Pole") continue;

@@ -6,12 +6,10 @@ public class PlayerTests
 {
     static Vector3 Position => Play.Player.position;
 
-    static float Walk(Play play, KeyCode modifier, string keys = "hold W 0.5")
+    static float Walk(Play play, string keys)
     {
         Vector3 start = Position;
-        Input.SetKey(modifier, true);
-        play.Run(keys);
-        Input.SetKey(modifier, false);
+        play.Run("hold " + keys + " 0.5");
         return (Position - start).magnitude;
     }
 
@@ -20,17 +18,17 @@ public class PlayerTests
     {
         var play = new Play().Run("turn 135 0");
         Assert.Equal(135, Play.Player.eulerAngles.y, 1);
-        Assert.InRange(Walk(play, KeyCode.None), 2.0f, 2.2f);
+        Assert.InRange(Walk(play, "W"), 2.0f, 2.2f);
         Assert.True(Position.x > 1.4f && Position.z < -1.4f);
-        Assert.InRange(Walk(play, KeyCode.LeftControl), 3.0f, 3.3f);
-        Assert.InRange(Walk(play, KeyCode.LeftShift), 1.0f, 1.1f);
-        Assert.InRange(Walk(play, KeyCode.None, "hold S 0.5"), 1.2f, 1.35f);
+        Assert.InRange(Walk(play, "W+LeftControl"), 3.0f, 3.3f);
+        Assert.InRange(Walk(play, "W+LeftShift"), 1.0f, 1.1f);
+        Assert.InRange(Walk(play, "S"), 1.2f, 1.35f);
         play.Run("turn 0 30");
         Assert.Equal(330, PlayerController.singleton.playerCameraParent.localEulerAngles.x, 1);
         play.Run("turn 0 -200");
         Assert.Equal(80, PlayerController.singleton.playerCameraParent.localEulerAngles.x, 1);
         play.Run("key E");
-        Assert.Equal(0, Walk(play, KeyCode.None), 3);
+        Assert.Equal(0, Walk(play, "W"), 3);
     }
 
     [Fact]
@@ -171,7 +169,7 @@ public class PlayerTests
     {
         var play = new Play(2);
         ZombieHealth live = Zombies.Place(new Vector3(4, 0, -4));
-        play.Run("ui Settings.OpenSettings", "slider mouseSensitivitySlider 8", "slider GraphicsSlider 1", "slider distanceOfViewToggle 300", "slider VolumeSlider 50");
+        play.Run("key Escape", "ui Settings.OpenSettings", "slider mouseSensitivitySlider 8", "slider GraphicsSlider 1", "slider distanceOfViewToggle 300", "slider VolumeSlider 50");
         Assert.Equal(0.5f, PlayerController.singleton.Sensitivity);
         Assert.Equal("8", Settings.singleton.mouseSensitivityText.text);
         Assert.Equal(1, QualitySettings.GetQualityLevel());
@@ -179,7 +177,7 @@ public class PlayerTests
         Assert.Equal(300, Camera.main.farClipPlane);
         Play.Field<UnityEngine.Audio.AudioMixerGroup>(Settings.singleton, "Mixer").audioMixer.GetFloat("MusicVolume", out float volume);
         Assert.Equal(-30, volume);
-        play.Run("toggle Post", "toggle Post processing", "toggle Real", "toggle Real shadows", "toggle Music", "ui Settings.ClosePauseMenu", "toggle FPS", "wait 0.3");
+        play.Run("toggle Post", "toggle Post processing", "toggle Real", "toggle Real shadows", "toggle Music", "toggle FPS", "key Escape", "wait 0.3");
         Assert.False(Camera.main.GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessVolume>().enabled);
         Assert.True(live.FakeShadow.activeSelf);
         Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.Off, live.SkinComponents[0].shadowCastingMode);
@@ -189,7 +187,7 @@ public class PlayerTests
         play.Run("key F1", "key F11");
         Assert.True(Application.runInBackground);
         Assert.True(UnityEngine.Screen.fullScreen);
-        play.Run("ui Settings.Quit");
+        play.Run("key Escape", "ui Settings.Quit");
         Assert.True(play.Host.Quit);
     }
 
@@ -210,7 +208,7 @@ public class PlayerTests
     [Fact]
     public void TheMapRendersOnceIntoItsTexture()
     {
-        new Play().Run("ui Map.Create");
+        new Play().Run("key E", "ui Map.Create");
         Map map = Object.FindObjectOfType<Map>();
         Camera camera = Play.Field<Camera>(map, "mapCamera");
         Assert.False(camera.gameObject.activeSelf);

@@ -1,10 +1,20 @@
-// Stand-in for the Unity engine: UI components (text, images, sliders, toggles), TextMeshPro text,
+// Stand-in for the Unity engine: UI components (text, images, buttons, sliders, toggles), TextMeshPro text,
 // events and the pointer interfaces, kept as plain state. Written from the game's calls; not Unity's code.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
+    public class UnityEvent
+    {
+        readonly List<Action> listeners = new List<Action>();
+        public void AddListener(Action call) => listeners.Add(call);
+        public void Invoke()
+        {
+            foreach (Action l in listeners.ToArray()) l();
+        }
+    }
+
     public class UnityEvent<T>
     {
         readonly List<Action<T>> listeners = new List<Action<T>>();
@@ -32,6 +42,11 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
+    }
+
+    public class Button : MonoBehaviour
+    {
+        public Events.UnityEvent onClick = new Events.UnityEvent();
     }
 
     /// <summary>Setting the value sends it to the listeners, as a moved slider does.</summary>
