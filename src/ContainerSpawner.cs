@@ -38,21 +38,23 @@ public class ContainerSpawner : MonoBehaviour
     }
     /// <summary>
     /// After each 6 second wait, one container spawns into the first free slot, and Spawn then
-    /// starts the next wait.
+    /// starts the next wait; with no free slot the wait starts again.
     /// </summary>
     IEnumerator Wait()
     {
         yield return new WaitForSeconds(6);
         i = GetIndex();
         if (i < maxAmount && i != -1) Spawn();
+        else StartCoroutine(Wait());
     }
 
     Vector3 normal;
     Vector3 GetPos()
     {
         float radius = Random.Range(Distance.x, Distance.y);
-        var x = radius * Mathf.Sin(Random.Range(0, 360)) + player.position.x;
-        var z = radius * Mathf.Cos(Random.Range(0, 360)) + player.position.z;
+        float angle = Random.Range(0, 360) * Mathf.Deg2Rad;
+        var x = radius * Mathf.Sin(angle) + player.position.x;
+        var z = radius * Mathf.Cos(angle) + player.position.z;
 
         // Spots nearer than Distance.x are rerolled, so spawns keep at least that far from the
         // player.
@@ -67,8 +69,8 @@ public class ContainerSpawner : MonoBehaviour
             1
         );
         normal = hit.normal;
-        // A spot over a layer 12 collider is rerolled.
-        if (hit.collider.gameObject.layer == 12) return GetPos();
+        // A spot with no ground below, or over a layer 12 collider, is rerolled.
+        if (hit.collider == null || hit.collider.gameObject.layer == 12) return GetPos();
         return new Vector3(x, hit.point.y, z);
     }
     void Spawn()

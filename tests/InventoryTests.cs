@@ -173,6 +173,30 @@ public class InventoryTests
     }
 
     [Fact]
+    public void WithEveryContainerSlotTakenTheSpawnerWaitsOnAndFillsAFreedOne()
+    {
+        var play = new Play().Run("wait 30.1");
+        Assert.DoesNotContain(ContainerSpawner.singleton.containers, c => c == null);
+        Container container = ContainerSpawner.singleton.containers[0].GetComponent<Container>();
+        for (int i = 0; i < 16; i++) container.Remove(i);
+        Play.Player.position = new Vector3(0, 6.4f, -30);
+        play.Run("click 1");
+        Assert.Null(ContainerSpawner.singleton.containers[0]);
+        play.Run("wait 6.1");
+        Assert.NotNull(ContainerSpawner.singleton.containers[0]);
+    }
+
+    [Fact]
+    public void ContainersKeepSpawningAtTheSurfacesEdge()
+    {
+        var play = new Play();
+        Play.Player.position = new Vector3(0, 6.4f, -99.5f);
+        play.Run("wait 24.1");
+        Assert.Empty(play.Host.Errors);
+        Assert.DoesNotContain(ContainerSpawner.singleton.containers, c => c == null);
+    }
+
+    [Fact]
     public void AnEmptyContainerFarAwayBreaksOnARightClick()
     {
         var play = new Play().Run("wait 6.1");
