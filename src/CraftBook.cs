@@ -33,6 +33,8 @@ public class CraftBook : MonoBehaviour
     private void OnEnable()
     {
         anim = GetComponent<Animator>();
+        // A turn cut off by disabling the book never reset the flag.
+        leafed = true;
     }
 
     public IEnumerator NextPage()

@@ -267,11 +267,11 @@ public class Craft : MonoBehaviour
                 int[] input = new int[] { CTInputSlots[0].Empty ? 256 : CTInputSlots[0].Items.Moving ? 256 : Convert.ToInt16(CTInputSlots[0].Items.amountText.text), CTInputSlots[1].Empty ? 256 : CTInputSlots[1].Items.Moving ? 256 : Convert.ToInt16(CTInputSlots[1].Items.amountText.text), CTInputSlots[2].Empty ? 256 : CTInputSlots[2].Items.Moving ? 256 : Convert.ToInt16(CTInputSlots[2].Items.amountText.text), CTInputSlots[3].Empty ? 256 : CTInputSlots[3].Items.Moving ? 256 : Convert.ToInt16(CTInputSlots[3].Items.amountText.text) };
                 int amount = Mathf.Min(input);
                 if (amount > item.maxAmount) amount = item.maxAmount;
-                // Overflow here clamps straight to the stack maximum, while DoCraft divides by the
-                // yield, so the preview and the amount consumed can differ.
+                // Overflow scales the batches down as DoCraft does, so the preview is what the
+                // consumed batches yield.
                 if (amount * CraftingTableRecipes[CraftableRecipeIndex].Amount > item.maxAmount)
                 {
-                    amount = item.maxAmount;
+                    amount = Mathf.RoundToInt((float)amount / CraftingTableRecipes[CraftableRecipeIndex].Amount) * CraftingTableRecipes[CraftableRecipeIndex].Amount;
                 }
                 else
                 {
@@ -287,7 +287,8 @@ public class Craft : MonoBehaviour
             if (BFInputSlots[2].Empty == false && BFInputSlots[2].Items.Type == Item.ItemType.Fuel && craftable)
             {
                 // The coroutine is started by name because StopCoroutine only stops it when given
-                // the same string.
+                // the same string; a running one is stopped first, so only one fire burns.
+                StopCoroutine("wait");
                 StartCoroutine("wait");
             }
         }
@@ -296,7 +297,7 @@ public class Craft : MonoBehaviour
 
     public bool HideCraft(CraftingTable.Type type)
     {
-        if (!CheckCraftable(type, out int CraftableRecipeIndex))
+        if (!CheckCraftable(type, out int CraftableRecipeIndex) && type == CraftingTable.Type.CraftingTable)
         {
             if (type == CraftingTable.Type.CraftingTable)
                 CTOutputSlot.HardClear();
@@ -304,8 +305,8 @@ public class Craft : MonoBehaviour
         }
         else if (type == CraftingTable.Type.BlustFurnace)
         {
-            // The fire stops when fuel is missing or being dragged, even if the recipe still
-            // matches.
+            // The fire stops when the recipe no longer matches, or when fuel is missing or being
+            // dragged even if the recipe still matches.
             if (!craftable || BFInputSlots[2].Empty || BFInputSlots[2].Items.Moving)
             {
                 CraftingManager.singleton.BlastFurnacePanel.GetComponent<Animator>().SetBool("fire", false);

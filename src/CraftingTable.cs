@@ -42,9 +42,9 @@ public class CraftingTable : MonoBehaviour
                 bool rayhitted1 = Physics.Raycast(new Vector3(player.position.x, transform.position.y, player.position.z), player.forward, out hit1, Distance, _mask);
                 RaycastHit hit2;
                 bool rayhitted2 = Physics.Raycast(new Vector3(player.position.x, transform.position.y, player.position.z), player.forward, out hit2, Distance, mask);
-                // Opens only when the layer-22 hit is closer than any layer-12 hit, so an obstacle
-                // in front blocks access.
-                if (rayhitted2 && (hit1.distance > hit2.distance || !rayhitted1))
+                // Opens only when the layer-22 hit is this tool and closer than any layer-12 hit, so
+                // an obstacle in front blocks access.
+                if (rayhitted2 && hit2.transform == transform && (hit1.distance > hit2.distance || !rayhitted1))
                 {
                     managerSc.ChangeState(type == Type.CraftingTable);
 

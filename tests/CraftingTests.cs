@@ -69,12 +69,13 @@ public class CraftingTests
     }
 
     [Fact]
-    public void APreviewPastTheStackLimitShowsTheLimitWhileTakingItUsesAThirdOfTheBatches()
+    public void APreviewPastTheStackLimitShowsWhatTheThirdOfTheBatchesThatTakingItUsesYields()
     {
         var play = AtTheTable((22, 30), (1, 30)).Run("drag 0 43", "drag 1 44");
         Assert.Equal(3, Output.Items.ID);
-        Assert.Equal(64, Output.amount);
+        Assert.Equal(30, Output.amount);
         play.Run("drag 47 5");
+        Assert.Equal(30, Play.Slots[5].amount);
         Assert.Equal(20, Play.Slots[43].amount);
         Assert.Equal(20, Play.Slots[44].amount);
     }
@@ -86,6 +87,16 @@ public class CraftingTests
         Play.Slots[43].Items.OnBeginDrag(new UnityEngine.EventSystems.PointerEventData());
         Assert.True(Output.Empty);
         Assert.False(Craft.singleton.CheckCraftable(CraftingTable.Type.CraftingTable, out _));
+    }
+
+    [Fact]
+    public void WithTheTableAndTheFurnaceBothInReachTheOneFacedOpens()
+    {
+        var play = new Play();
+        Play.Player.position = new Vector3(0, 0, -2);
+        play.Face(new Vector3(-4, 0, -4)).Run("click 1");
+        Assert.True(CraftingManager.singleton.BlastFurnacePanel.activeSelf);
+        Assert.False(CraftingManager.singleton.CraftingTablePanel.activeSelf);
     }
 
     static Play AtTheFurnace(params (int id, int amount)[] items)
@@ -127,6 +138,16 @@ public class CraftingTests
     }
 
     [Fact]
+    public void FuelAddedWhileItSmeltsStartsNoSecondFire()
+    {
+        var play = AtTheFurnace((0, 5), (1, 5), (SceneBuilder.Fuel, 2), (SceneBuilder.Fuel, 1)).Run("drag 2 50", "drag 0 48", "drag 1 49", "wait 2", "drag 3 50", "wait 3.2");
+        Assert.Equal(3, Play.Slots[50].amount);
+        Assert.True(Craft.singleton.BFOutputSlot.Empty);
+        play.Run("wait 2");
+        Assert.Equal(1, Craft.singleton.BFOutputSlot.amount);
+    }
+
+    [Fact]
     public void WithoutFuelOrWithTheFuelTakenAwayNothingIsSmelted()
     {
         var play = AtTheFurnace((19, 2), (1, 5), (SceneBuilder.Fuel, 3)).Run("drag 0 48", "drag 1 50", "wait 6");
@@ -156,5 +177,11 @@ public class CraftingTests
         Assert.Contains("left page [2 20 19 - 14], right page [- - - - -]", Pages(play));
         play.Run("key LeftArrow", "wait 0.3");
         Assert.Contains("left page [4 17 18 - 5], right page [2 20 19 - 14]", Pages(play));
+        GameObject book = SceneBuilder.LeftPage[0].parent.gameObject;
+        play.Run("key LeftArrow");
+        book.SetActive(false);
+        book.SetActive(true);
+        play.Run("wait 0.3", "key LeftArrow", "wait 0.3");
+        Assert.Contains("left page [9 18 - 17 12], right page [17 18 19 18 4]", Pages(play));
     }
 }
