@@ -18,6 +18,7 @@ public class Effects : MonoBehaviour
     ChromaticAberration chromaticAberration;
 
     public bool poisoned = false;
+    int poisons, regenerations;
     public static Effects singleton { get; private set; }
     private void Awake() {
         singleton = this;
@@ -42,6 +43,7 @@ public class Effects : MonoBehaviour
     /// wait.
     /// </summary>
     IEnumerator poison(short time, float step, short damage){
+        poisons++;
         poisoned = true;
         if(Settings.singleton.usePostProcessing){
             lensDistortion.active = true;
@@ -55,17 +57,19 @@ public class Effects : MonoBehaviour
             PlayerHealth.singleton.GetDamage(damage, PlayerHealth.DamageType.Poison);
             yield return wait; 
         }
+        // Overlapping poisons share this flag and these panels, so only the last one to end
+        // clears them.
+        if (--poisons > 0) yield break;
         PoisonPanel.SetActive(false);
         if(Settings.singleton.usePostProcessing){
 
             lensDistortion.active = false;
             chromaticAberration.active = false;
         }
-        // Overlapping poisons share this flag and these panels. Whichever coroutine ends first
-        // clears them while the other is still running.
         poisoned = false;
     }
     IEnumerator regeneration(short time, float step, short heal){
+        regenerations++;
         RegenerationPanel.SetActive(true);
         WaitForSeconds wait = new WaitForSeconds(step);
         // Same tick count as poison: time 10 and step 1 give 10 heals of the given amount.
@@ -73,6 +77,7 @@ public class Effects : MonoBehaviour
             PlayerHealth.singleton.Heal(heal);
             yield return wait; 
         }
+        if (--regenerations > 0) yield break;
         RegenerationPanel.SetActive(false);
 
     }

@@ -179,7 +179,11 @@ public class Inventory : MonoBehaviour
 	{
 		// The inventory does not open while paused, while settings are open, or once the player's
 		// hp is zero or lower.
-		if (Settings.singleton.pause || Settings.singleton.opened || PlayerHealth.singleton.hp <= 0) return;
+		if (Settings.singleton.pause || Settings.singleton.opened || PlayerHealth.singleton.hp <= 0)
+		{
+			opened = false;
+			return;
+		}
 
 		opened = true;
 		Cursor.lockState = CursorLockMode.None;

@@ -283,8 +283,8 @@ public class PlayerController : MonoBehaviour
         {
             float _x = GetAxis(MouseXAxisName) * horizontalRotationSpeedForce * Sensitivity;
             playerCameraRigidbody.angularVelocity = Vector3.up * _x;
-            // Copies only the y component of a quaternion into another. This is not an angle copy.
-            transform.rotation = new Quaternion(transform.rotation.x, playerCameraRigidbody.transform.rotation.y, transform.rotation.z, transform.rotation.w);
+            // Copies the yaw of the camera's body, keeping the player's own pitch and roll.
+            transform.rotation = Quaternion.Euler(transform.eulerAngles.x, playerCameraRigidbody.transform.eulerAngles.y, transform.eulerAngles.z);
         }
     }
     public virtual void Jump()

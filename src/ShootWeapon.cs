@@ -173,9 +173,9 @@ public class ShootWeapon : MonoBehaviour
             // Aiming divides the spread. For example, Spread 5 with AimSpread 100 gives 0.05
             // degrees.
             currentSpread = Spread / AimSpread;
-            // The product is taken from left to right: (1 / Mass) * SlownessInAim. With Mass 2 and
-            // SlownessInAim 2 that is 1.
-            player.speedModificator = 1 / Mass * SlownessInAim;
+            // Aiming divides the speed factor by SlownessInAim: with Mass 2 and SlownessInAim 2 it
+            // is 0.25.
+            player.speedModificator = 1 / Mass / SlownessInAim;
             StartCoroutine("TakeAim");
         }
         else if (Input.GetMouseButtonUp(1))

@@ -52,6 +52,7 @@ public class SteelWeapon : MonoBehaviour
         // physics step while contact lasts.
         enemyHpScript = null;
         enemyRunScript = null;
+        func = null;
         yield return Reload();
     }
     public IEnumerator Reload()

@@ -92,16 +92,18 @@ public class Transaction : MonoBehaviour, IPointerDownHandler, IPointerEnterHand
             if(Inventory.singleton.AreThere(ItemCost, ItemCostAmount))
             {
                 // The cost items are taken only if the product fits. The money product is paid in
-                // a separate step, so a row offering both takes the cost items twice.
+                // a separate step, which takes them only if the product step did not.
+                bool paid = false;
                 if(Product != null && Inventory.singleton.CanAddToInventory(Product, amount, out Slot slot))
                 {
                     Inventory.singleton.Destroy(ItemCost, ItemCostAmount);
                     slot.AddItem(Product, amount);
+                    paid = true;
                 }
                
                 if(MoneyProduct > 0)
                 {
-                    Inventory.singleton.Destroy(ItemCost, ItemCostAmount);
+                    if(!paid) Inventory.singleton.Destroy(ItemCost, ItemCostAmount);
                     MoneyManager.singleton.Push(MoneyProduct);
                 }
 

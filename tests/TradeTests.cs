@@ -57,6 +57,17 @@ public class TradeTests
     }
 
     [Fact]
+    public void ARowGivingAnItemAndMoneyTakesItsCostItemsOnce()
+    {
+        var play = new Play().Put(0, 0, 4);
+        Object.FindObjectOfType<Vendor>().moneyProducts[1] = 5;
+        play.Run("click 1", "trade 1");
+        Assert.Equal(2, Play.Slots[0].amount);
+        Assert.Equal(3, Play.Slots[1].Items.ID);
+        Assert.Equal(105, Balance);
+    }
+
+    [Fact]
     public void TheBalanceFlashesRedOnSpendingGreenOnIncomeAndTurnsBackWhilePaused()
     {
         var play = new Play().Put(0, 1, 1).Run("click 1", "trade 3");

@@ -102,6 +102,7 @@ public class WeaponTests
         play.Host.Frames(2);
         Assert.True(Gun(0).aim);
         Assert.Equal(0.02f, Gun(0).currentSpread, 4);
+        Assert.Equal(0.5f, PlayerController.singleton.speedModificator);
         Input.SetMouseButton(1, false);
         play.Host.Frames(2);
         Assert.Equal(2, Gun(0).currentSpread);
