@@ -27,8 +27,8 @@ public class BulletScript : MonoBehaviour
     public float nerfTime;
     public float nerfValue;
     /// <summary>
-    /// Also called from OnEnable, so each reuse from the pool restarts the flight, the damage and
-    /// both timers.
+    /// Also called from OnEnable once it has run, so each reuse from the pool restarts the flight,
+    /// the damage and both timers, and a new bullet runs it once.
     /// </summary>
     private void Start()
     {
@@ -93,6 +93,6 @@ public class BulletScript : MonoBehaviour
     }
     private void OnEnable()
     {
-        Start();
+        if (rb != null) Start();
     }
 }

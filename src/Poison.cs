@@ -38,7 +38,7 @@ public class Poison : MonoBehaviour
             yield break;
         }
         // Distance is compared with a squared length, so a value of 9 means a range of 3 units.
-        if (((transform.position - PlayerController.singleton.transform.localPosition).sqrMagnitude) <= Distance)
+        if (((transform.position - PlayerController.singleton.transform.position).sqrMagnitude) <= Distance)
         {
             //нанести урон 
             Effects.singleton.Poison(10, 1f, Damage);

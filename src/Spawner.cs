@@ -105,10 +105,10 @@ public class Spawner : MonoBehaviour
 
         r = Random.Range(d, Distance.y);
 
-        // Random.Range with ints gives whole numbers, which Sin and Cos read as radians; x and z
-        // use separate angles, so r is not the true distance.
-        x = r * Mathf.Sin(Random.Range(0, 360)) + PlayerController.singleton.transform.position.x;
-        z = r * Mathf.Cos(Random.Range(0, 360)) + PlayerController.singleton.transform.position.z;
+        // One angle in degrees for x and z, so r is the true distance.
+        float angle = Random.Range(0, 360) * Mathf.Deg2Rad;
+        x = r * Mathf.Sin(angle) + PlayerController.singleton.transform.position.x;
+        z = r * Mathf.Cos(angle) + PlayerController.singleton.transform.position.z;
 
         // Points closer than Distance.x are rerolled recursively until one lands far enough out.
         if ((PlayerController.singleton.transform.position - new Vector3(x, 1, z)).sqrMagnitude < Distance.x * Distance.x) return GetPosition();

@@ -203,8 +203,9 @@ public class ZombieAI : MonoBehaviour
         SetWeapon();
 
 
-        // Logic runs at 5 Hz instead of every frame. Because OnEnable calls Initialize again, each
-        // enable adds one more repeating invoke unless it is cancelled somewhere.
+        // Logic runs at 5 Hz instead of every frame. OnEnable calls Initialize again, so the last
+        // invoke is cancelled first and one runs however often the zombie is enabled.
+        CancelInvoke("AIupdate");
         InvokeRepeating("AIupdate", 0f, 0.2f); //ininialize zombie logic AI. Delay possible (optimization);
     }
     /// <summary>
@@ -368,7 +369,7 @@ public class ZombieAI : MonoBehaviour
         {
             return false;
         }
-        rayCaster.transform.LookAt(player.transform.localPosition);
+        rayCaster.transform.LookAt(player.transform.position);
         float angle = rayCaster.transform.localEulerAngles.y;
         ABSangleToPlayer = Mathf.Abs(angle);
         // Folds the yaw into 0..180, e.g. 350 becomes 10. LookAtPlayer uses this.
@@ -422,7 +423,8 @@ public class ZombieAI : MonoBehaviour
             onTimeLeft = onTime;
             rotated = false;
             looking = true;
-            StartCoroutine(RotateCoroutine());
+            // Started by name, so that OnLoozeGoal can stop it by name.
+            StartCoroutine("RotateCoroutine");
         }
     }
 
@@ -431,7 +433,7 @@ public class ZombieAI : MonoBehaviour
         onTimeLeft = onTime;
         rotated = true;
         looking = false;
-        StopCoroutine(RotateCoroutine());
+        StopCoroutine("RotateCoroutine");
     }
     
     private IEnumerator RotateCoroutine()
@@ -492,9 +494,9 @@ public class ZombieAI : MonoBehaviour
         {
             Vector3 newDirection = Vector3.RotateTowards(transform.forward, targetDirection, rotationSpeed, 0f);
             Quaternion newQ = Quaternion.LookRotation(newDirection);
-            // Keeps turning every tick until the player is seen, the zombie dies or the script is
-            // disabled; it has no end of its own.
-            if (!ableToSeePlayer && !hpScript.dead && enabled)
+            // Keeps turning every tick until it faces the point, the player is seen, the zombie
+            // dies or the script is disabled.
+            if (!ableToSeePlayer && !hpScript.dead && enabled && Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, newQ.eulerAngles.y)) > 0.01f)
             {
                 transform.rotation = new Quaternion(0, newQ.y, 0, newQ.w);
                 yield return tick;

@@ -67,16 +67,15 @@ public class ZombieIdle : MonoBehaviour
         float X;
         float Z;
         float y;
-        // Mathf.Sin takes radians while localEulerAngles is in degrees, so the sum is used as it
-        // stands.
-        X = Mathf.Sin(Angle + transform.localEulerAngles.y);
-        Z = Mathf.Cos(Angle + transform.localEulerAngles.y);
+        // Mathf.Sin takes radians while Angle and localEulerAngles are in degrees.
+        X = Mathf.Sin((Angle + transform.localEulerAngles.y) * Mathf.Deg2Rad);
+        Z = Mathf.Cos((Angle + transform.localEulerAngles.y) * Mathf.Deg2Rad);
         y = UnityEngine.Random.Range(RadiusRange.x, RadiusRange.y);
         destination = transform.position + new Vector3(X * y, 0f, Z * y);
         NavMeshPath path = new NavMeshPath();
         agent.CalculatePath(destination, path);
-        // Only partial paths are rejected; an invalid status still counts as accepted.
-        return (path.status != NavMeshPathStatus.PathPartial);
+        // Only a complete path is accepted; partial and invalid ones are retried.
+        return (path.status == NavMeshPathStatus.PathComplete);
     }
     IEnumerator Move()
     {

@@ -57,13 +57,14 @@ public class ZombieMesh : MonoBehaviour
     }
     void InitWeapons()
     {
-        // Both arrays are sized by the current model's weapon count, so every model is assumed to
-        // have no more weapon rigidbodies than modelID's.
-        if (weapons.Length == 0 || weapons[modelID].rigidbodies.Length == 0)
+        // Both arrays are sized by the largest weapon count of any model.
+        int most = 0;
+        foreach (RigidbodyArray model in weapons) most = Mathf.Max(most, model.rigidbodies.Length);
+        if (most == 0)
             return;
 
-        weaponsDefaultsPositions = new Vector3[weapons.Length, weapons[modelID].rigidbodies.Length];
-        weaponsDefaultsRotations = new Quaternion[weapons.Length, weapons[modelID].rigidbodies.Length];
+        weaponsDefaultsPositions = new Vector3[weapons.Length, most];
+        weaponsDefaultsRotations = new Quaternion[weapons.Length, most];
 
         for (int x = 0; x < weapons.Length; x++)
             for (int y = 0; y < weapons[x].rigidbodies.Length; y++)
@@ -75,8 +76,7 @@ public class ZombieMesh : MonoBehaviour
     }
 
     /// <summary>
-    /// For infected zombies model 0 is set first, but the random pick that follows always overrides
-    /// it.
+    /// Infected zombies always wear model 0; the others a random one.
     /// </summary>
     public void SetRandomMesh()
     {
@@ -84,6 +84,7 @@ public class ZombieMesh : MonoBehaviour
         {
             modelID = 0;
             zombie.model = zombie.ModelsHandler.transform.GetChild(modelID).gameObject;
+            return;
         }
         modelID = Random.Range(0, zombie.ModelsHandler.transform.childCount);
         zombie.model = zombie.ModelsHandler.transform.GetChild(modelID).gameObject;
@@ -165,10 +166,9 @@ public class ZombieMesh : MonoBehaviour
             {
                 yield return wait;
                 if (zombie.ableToSeePlayer || !gameObject.activeSelf) yield break;
-                // Always lerps from the stored origin with 0.6, so each frame writes the same
-                // point 60% of the way and never quite reaches zero.
-                zombie.model.transform.localEulerAngles = Vector3.Lerp(originRotation, targetRotation, 0.6f);
-                zombie.model.transform.localPosition = Vector3.Lerp(originPosition, targetPosition, 0.6f);
+                // Lerps from the stored origin a sixth further each frame, reaching zero on the sixth.
+                zombie.model.transform.localEulerAngles = Vector3.Lerp(originRotation, targetRotation, (i + 1) / 6f);
+                zombie.model.transform.localPosition = Vector3.Lerp(originPosition, targetPosition, (i + 1) / 6f);
             }
         }
         StartCoroutine(Reset());

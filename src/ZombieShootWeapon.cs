@@ -90,6 +90,12 @@ public class ZombieShootWeapon : MonoBehaviour
         {
             bult.transform.position = ShootStartPoint.position;
             bult.transform.rotation = ShootStartPoint.rotation;
+            // A pooled bullet may have been fired by another weapon, so it takes this one's numbers.
+            BulletScript pooled = bult.GetComponent<BulletScript>();
+            pooled.Force = BultSpeed;
+            pooled.Damage = Damage;
+            pooled.Gravity = BulletGravity;
+            pooled.nerfValue = BulletNerfValue;
             bult.SetActive(true);
         }
         else
@@ -97,9 +103,8 @@ public class ZombieShootWeapon : MonoBehaviour
             bult = Instantiate(Bult, ShootStartPoint.position, ShootStartPoint.rotation);
             BulletPoolingSystem.AddAwake(bult);
         }
-        // Scales the bullet by the muzzle scale on every shot, so a reused bullet's scale builds
-        // up if the muzzle scale differs from one.
-        bult.transform.localScale = globalnamespace.Multiply(bult.transform.localScale, ShootStartPoint.localScale);
+        // Scales the prefab's size by the muzzle scale on every shot, so a reused bullet keeps it.
+        bult.transform.localScale = globalnamespace.Multiply(Bult.transform.localScale, ShootStartPoint.localScale);
         BulletScript bulletScript = bult.GetComponent<BulletScript>();
         bulletScript.senderType = BulletScript.SenderType.Zombie;
         bulletScript.Sender = enemyAI.gameObject;

@@ -38,7 +38,7 @@ public class ZombieSteelWeapon : MonoBehaviour
         }
 
         // Distance is compared with a squared length, so a Distance of 4 reaches 2 units.
-        if ((transform.position - PlayerController.singleton.transform.localPosition).sqrMagnitude <= Distance)
+        if ((transform.position - PlayerController.singleton.transform.position).sqrMagnitude <= Distance)
         {
             PlayerHealth.singleton.GetDamage(Damage, PlayerHealth.DamageType.Damage);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +56,22 @@ public class Play
     }
 
     public static T Field<T>(object target, string name) => (T)SceneBuilder.Get(target, name);
+
+    /// <summary>How many of the script's running coroutines, or repeating invokes, run the named method, as a
+    /// profiler lists them.</summary>
+    public static int Running(MonoBehaviour owner, string method)
+    {
+        const BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+        int count = 0;
+        foreach (string list in new[] { "coroutines", "invokes" })
+            foreach (object entry in (System.Collections.IEnumerable)typeof(Engine).GetField(list, any).GetValue(null))
+            {
+                Type type = entry.GetType();
+                object runs = list == "invokes" ? (type.GetField("method", any).GetValue(entry) as MethodInfo)?.Name : type.GetField("root", any).GetValue(entry).GetType().Name;
+                if (type.GetField("owner", any).GetValue(entry) == owner && runs != null && runs.ToString().Contains(method)) count++;
+            }
+        return count;
+    }
 }
 
 public static class Zombies

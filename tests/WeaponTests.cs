@@ -15,7 +15,7 @@ public class WeaponTests
         Assert.True(pistol.gameObject.activeSelf);
         Assert.Equal("<size=30><b>8</b></size>/8", pistol.BulletCounter.text);
         ZombieHealth zombie = Zombies.Place(new Vector3(0, 0, 3));
-        play.Run("wait 0.1", "click 0", "wait 0.2");
+        play.Run("wait 0.1", "click 0", "wait 0.3");
         Assert.Equal("<size=30><b>7</b></size>/8", pistol.BulletCounter.text);
         Assert.Equal(60, zombie.hp);
         Assert.InRange(zombie.transform.eulerAngles.y, 150, 210);
@@ -89,7 +89,7 @@ public class WeaponTests
         BulletScript bullet = Object.FindObjectsOfType<BulletScript>().Single();
         Assert.Equal(20, bullet.CurrentDamage);
         play.Run("wait 1.1");
-        Assert.Equal(5, bullet.CurrentDamage);
+        Assert.Equal(10, bullet.CurrentDamage);
         play.Run("wait 2");
         Assert.Equal(5, bullet.CurrentDamage);
     }
@@ -127,7 +127,9 @@ public class WeaponTests
         Assert.Equal(40, zombie.hp);
         play.Run("click 0");
         Assert.Equal(40, zombie.hp);
-        play.Run("wait 0.6", "key E", "click 0", "key E", "click 0");
+        play.Run("wait 0.6");
+        Assert.Equal(0, Play.Running(zombie.GetComponent<ZombieAI>(), "RotateToObject"));
+        play.Run("key E", "click 0", "key E", "click 0");
         Assert.Equal(-20, zombie.hp);
     }
 

@@ -64,6 +64,7 @@ public class ZombieTests
         Assert.True(far.gameObject.activeSelf);
         Assert.Contains(Spawner.singleton.Enemies, e => e == far.transform);
         Assert.Null(Spawner.singleton.EnemiesCACHEusual[0]);
+        Assert.Equal(1, Play.Running(far.GetComponent<ZombieAI>(), "AIupdate"));
     }
 
     static bool Melee(ZombieHealth zombie) => Play.Field<object>(zombie.GetComponent<ZombieAI>(), "weaponType").ToString() == "Steel";
@@ -81,6 +82,7 @@ public class ZombieTests
         Assert.InRange(zombie.transform.position.magnitude, 1, 2.5f);
         Assert.InRange(zombie.transform.eulerAngles.y, 310, 320);
         Assert.True(PlayerHealth.singleton.hp < 100);
+        Assert.Equal(0, Play.Running(zombie.GetComponent<ZombieAI>(), "RotateCoroutine"));
     }
 
     [Fact]
@@ -158,6 +160,18 @@ public class ZombieTests
         Assert.False(panel.activeSelf);
         Assert.False(Effects.singleton.poisoned);
         Assert.False(volume.profile.GetSetting<UnityEngine.Rendering.PostProcessing.ChromaticAberration>().active);
+    }
+
+    [Fact]
+    public void InfectedZombiesAlwaysWearTheirOwnModel()
+    {
+        var play = new Play();
+        for (int i = 0; i < 4; i++)
+        {
+            ZombieMesh mesh = Zombies.Place(new Vector3(-4 + 2 * i, 0, -6), true).GetComponent<ZombieMesh>();
+            play.Run("wait 0.1");
+            Assert.Equal(0, mesh.modelID);
+        }
     }
 
     [Fact]

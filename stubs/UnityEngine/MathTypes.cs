@@ -282,6 +282,8 @@ namespace UnityEngine
         public static int Max(int a, int b) => a > b ? a : b;
         // Rounds halves to even, as Unity does.
         public static int RoundToInt(float f) => (int)Math.Round(f);
+        /// <summary>The shortest turn from one angle in degrees to another, -180 to 180.</summary>
+        public static float DeltaAngle(float current, float target) => ((target - current) % 360 + 540) % 360 - 180;
         public static float MoveTowards(float current, float target, float maxDelta) =>
             Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
     }

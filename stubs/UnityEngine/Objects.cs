@@ -177,6 +177,13 @@ namespace UnityEngine
         /// <summary>Calls the method after time, then every repeatRate seconds of scaled time.</summary>
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             Engine.invokes.Add(new Engine.Invocation { owner = this, method = Engine.FindMethod(GetType(), methodName), next = Time.timeAsDouble + time, rate = repeatRate, frame = Time.frameCount });
+
+        /// <summary>Ends this script's invokes of the method; the engine drops them on its next pass.</summary>
+        public void CancelInvoke(string methodName)
+        {
+            foreach (Engine.Invocation i in Engine.invokes)
+                if (i.owner == this && i.method != null && i.method.Name == methodName) i.method = null;
+        }
     }
 
     public class YieldInstruction { }
