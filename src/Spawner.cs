@@ -115,12 +115,11 @@ public class Spawner : MonoBehaviour
 
         float h = 17;
 
-        // Casts from height 17 against layers 0 and 12, including triggers; a hit on layer 12 or a
-        // Tree rerolls the point.
+        // Casts from height 17 against layers 0 and 12, including triggers; no hit, or a hit on
+        // layer 12 or a Tree, rerolls the point.
         Physics.Raycast(new Vector3(x, h, z), Vector3.down, out RaycastHit hit, h + 1, 1 << 0 | 1 << 12, QueryTriggerInteraction.Collide );
-        if (hit.collider != null && (hit.collider.gameObject.layer == 12 || hit.collider.CompareTag("Tree"))) return GetPosition();
+        if (hit.collider == null || hit.collider.gameObject.layer == 12 || hit.collider.CompareTag("Tree")) return GetPosition();
 
-        // With no hit, hit.point is zero, so the height falls back to 0.
         return new Vector3(x, hit.point.y, z);
 	}
 

@@ -34,10 +34,12 @@ public class ZombieTests
     }
 
     [Fact]
-    public void BesideTheBunkerNoZombieSpawnsBelowTheSurface()
+    public void BesideTheBunkerAndAtTheSurfacesEdgeNoZombieSpawnsBelowTheSurface()
     {
         new Play().Run("turn 180 0", "hold W 1.6", "wait 1.2");
         Assert.False(Lift.singleton.IsInBunker);
+        for (int i = 0; i < 1000; i++) Assert.True(Spawner.singleton.GetPosition().y > 6);
+        Play.Player.position = new Vector3(0, 6.4f, -99.5f);
         for (int i = 0; i < 1000; i++) Assert.True(Spawner.singleton.GetPosition().y > 6);
     }
 
