@@ -33,7 +33,7 @@ public class CraftBook : MonoBehaviour
     private void OnEnable()
     {
         anim = GetComponent<Animator>();
-        // A turn cut off by disabling the book never reset the flag.
+        // A page turn cut off by disabling the book leaves the flag unset.
         leafed = true;
     }
 
