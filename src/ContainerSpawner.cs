@@ -97,7 +97,7 @@ public class ContainerSpawner : MonoBehaviour
 
     void GenerateItems(Container Container)
     {
-        int itemsamount = globalnamespace.GetChance(new int[] { 60, 20, 5, 2 }) + 1;
+        int itemsamount = GlobalMethods.GetChance(new int[] { 60, 20, 5, 2 }) + 1;
         var indexes = new int[itemsamount];
         for (int i = 0; i < itemsamount; i++)
         {
@@ -110,7 +110,7 @@ public class ContainerSpawner : MonoBehaviour
         var itemindexes = new int[itemsamount];
         for (int i = 0; i < itemsamount; i++)
         {
-            itemindexes[i] = globalnamespace.GetChance(chances);
+            itemindexes[i] = GlobalMethods.GetChance(chances);
         }
 
         for (int i = 0; i < itemsamount; i++)

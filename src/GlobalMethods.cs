@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class globalnamespace
+public static class GlobalMethods
 {
     /// <summary>
     /// Each index i is listed chances[i] times, so {1, 3} returns 1 three times in four. Empty or

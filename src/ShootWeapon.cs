@@ -289,7 +289,7 @@ public class ShootWeapon : MonoBehaviour
         anim.SetTrigger("shot");
         var bulet = Instantiate(Bult, ShootStartPoint.position, ShootStartPoint.rotation);
 
-        bulet.transform.localScale = globalnamespace.Multiply(bulet.transform.localScale, ShootStartPoint.localScale);
+        bulet.transform.localScale = GlobalMethods.Multiply(bulet.transform.localScale, ShootStartPoint.localScale);
 
         var n = bulet.GetComponent<BulletScript>();  
         n.Sender = gameObject;

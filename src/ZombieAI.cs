@@ -450,7 +450,7 @@ public class ZombieAI : MonoBehaviour
             transform.rotation = new Quaternion(0, newQ.y, 0, newQ.w);
             if(ableToSeePlayer && !aimingInProcess && weaponType == WeaponType.Shoot && playerDistance <= SquaredDistanceAttack)
             {
-                float angle = globalnamespace.AngleAplha(transform.position, PlayerController.singleton.bottomPosition.position);
+                float angle = GlobalMethods.AngleAplha(transform.position, PlayerController.singleton.bottomPosition.position);
                 float Times = 0.95f;
                 if(angle < 0f)
                 {
@@ -603,7 +603,7 @@ public class ZombieAI : MonoBehaviour
         }
         // Weighted pick over weapon slots 0 to 3 with weights 1,1,2,6: slots 0 and 1 are firearms
         // (20% together), slots 2 and 3 are melee.
-        weaponIndex = globalnamespace.GetChance(new int[] { 1, 1, 2, 6 });
+        weaponIndex = GlobalMethods.GetChance(new int[] { 1, 1, 2, 6 });
         Weapon = model.GetComponent<WeaponsHandler>().Weapons[weaponIndex];
         if (weaponIndex > 1)
         {
@@ -700,7 +700,7 @@ public class ZombieAI : MonoBehaviour
             return;
         }
         aimingInProcess = true;
-        float angle = globalnamespace.AngleAplha(transform.position, PlayerController.singleton.bottomPosition.position);
+        float angle = GlobalMethods.AngleAplha(transform.position, PlayerController.singleton.bottomPosition.position);
         float Times = 1.15f;
         if (angle < 0f)
         {

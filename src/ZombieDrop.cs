@@ -35,7 +35,7 @@ public class ZombieDrop : MonoBehaviour
     }
     private Drop GetRandomDrop()
     {
-        int index = globalnamespace.GetChance(chances);
+        int index = GlobalMethods.GetChance(chances);
         return possibleDrops[index];
     }
     /// <summary>
@@ -49,13 +49,13 @@ public class ZombieDrop : MonoBehaviour
         {
             i[j] = j;
         }
-        return i[globalnamespace.GetChance(amountChances)];
+        return i[GlobalMethods.GetChance(amountChances)];
     }
     private void Force(Rigidbody drop)
     {
         // Force and torque are each drawn from half to double averageForce, e.g. 10 gives 5 to 20.
         drop.AddForce(drop.transform.up * UnityEngine.Random.Range(averageForce / 2.0f, averageForce * 2.0f));
-        drop.AddTorque(globalnamespace.RandomVector3() * UnityEngine.Random.Range(averageForce / 2.0f, averageForce * 2.0f));
+        drop.AddTorque(GlobalMethods.RandomVector3() * UnityEngine.Random.Range(averageForce / 2.0f, averageForce * 2.0f));
         drop.useGravity = true;
     }
     private Quaternion GetRotation()

@@ -120,7 +120,7 @@ public class ZombieIdle : MonoBehaviour
         }
         if (!agent.pathPending)
         {
-            if (((agent.remainingDistance <= agent.stoppingDistance) || globalnamespace.InBounds(agent.velocity.sqrMagnitude, -0.2f, 0.2f)))
+            if (((agent.remainingDistance <= agent.stoppingDistance) || GlobalMethods.InBounds(agent.velocity.sqrMagnitude, -0.2f, 0.2f)))
             {
                 Completed = true;
                 zombie.Stop();

@@ -104,7 +104,7 @@ public class ZombieShootWeapon : MonoBehaviour
             BulletPoolingSystem.AddAwake(bult);
         }
         // Scales the prefab's size by the muzzle scale on every shot, so a reused bullet keeps it.
-        bult.transform.localScale = globalnamespace.Multiply(Bult.transform.localScale, ShootStartPoint.localScale);
+        bult.transform.localScale = GlobalMethods.Multiply(Bult.transform.localScale, ShootStartPoint.localScale);
         BulletScript bulletScript = bult.GetComponent<BulletScript>();
         bulletScript.senderType = BulletScript.SenderType.Zombie;
         bulletScript.Sender = enemyAI.gameObject;
