@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class playerRotation : MonoBehaviour
+public class PlayerRotation : MonoBehaviour
 {
     float mousePos, mousePosDelta;
 
