@@ -13,7 +13,7 @@ public class Lift : MonoBehaviour
 
     public Transform LiftObject;
     public Vector3 originLiftPos;
-    public int _;
+    public int step;
 
     public bool moving;
 
@@ -46,7 +46,7 @@ public class Lift : MonoBehaviour
 
         PlayerController.singleton.transform.SetParent(LiftObject);
         PlayerController.singleton.gameObject.layer = 18;
-        _ = 0;
+        step = 0;
         moving = true;
         if (condition)
         {
@@ -63,9 +63,9 @@ public class Lift : MonoBehaviour
     IEnumerator MoveDown()
     {
         // After 50 steps of 0.02 s, about one second, control goes back to the player.
-        if (_ == 50)
+        if (step == 50)
         {
-            _ = 0;
+            step = 0;
 
             PlayerController.singleton.gameObject.layer = 8;
             PlayerController.singleton.transform.SetParent(null);
@@ -77,14 +77,14 @@ public class Lift : MonoBehaviour
         // the target.
         LiftObject.localPosition = Vector3.Lerp(LiftObject.localPosition, originLiftPos, 0.12f);
         yield return new WaitForSeconds(0.02f);
-        _++;
+        step++;
         StartCoroutine(MoveDown());
     }
     IEnumerator MoveUp()
     {
-        if (_ == 50)
+        if (step == 50)
         {
-            _ = 0;
+            step = 0;
 
             PlayerController.singleton.gameObject.layer = 8;
             PlayerController.singleton.transform.SetParent(null);
@@ -95,7 +95,7 @@ public class Lift : MonoBehaviour
         // The upper stop is 6.4 units above the start position.
         LiftObject.localPosition = Vector3.Lerp(LiftObject.localPosition, originLiftPos + Vector3.up * 6.4f, 0.12f);
         yield return new WaitForSeconds(0.02f);
-        _++;
+        step++;
         StartCoroutine(MoveUp());
     }
 }

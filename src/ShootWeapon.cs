@@ -112,11 +112,11 @@ public class ShootWeapon : MonoBehaviour
     {
         player = PlayerController.singleton;
 
-        var n = Bult.GetComponent<BulletScript>();
-        n.Force = BultSpeed;  
-        n.Damage = Damage;
-        n.Gravity = BulletGravity;
-        n.nerfValue = BulletNerfValue;
+        var script = Bult.GetComponent<BulletScript>();
+        script.Force = BultSpeed;  
+        script.Damage = Damage;
+        script.Gravity = BulletGravity;
+        script.nerfValue = BulletNerfValue;
         if (gameObject.activeSelf)
             player.speedModificator = 1 / Mass;
         BulletCounter.text = string.Format(template, bultsLeft, BultsInTheMagazine);
@@ -218,30 +218,31 @@ public class ShootWeapon : MonoBehaviour
     }
 
     WaitForSeconds aimWait = new WaitForSeconds(0.01f);
-    int i;
-    int maxi = 10;
+    int aimStep;
+    int aimSteps = 10;
     /// <summary>
     /// Moves AimSpeed of the remaining distance every 0.01 s and restarts itself. It stops after
-    /// maxi steps or once aim is released. With 0.1 per step, 10 steps cover about 65% of the way.
+    /// aimSteps steps or once aim is released. With 0.1 per step, 10 steps cover about 65% of the
+    /// way.
     /// </summary>
     IEnumerator TakeAim()
     {
         transform.localPosition = Vector3.Lerp(transform.localPosition, aimV, AimSpeed);
         Shot.transform.position = ShootStartPoint.position;
         yield return aimWait;
-        i++;
-        // The counter i is shared across runs, so a fresh aim continues any unfinished count.
-        if (i < maxi && aim)
+        aimStep++;
+        // The counter aimStep is shared across runs, so a fresh aim continues any unfinished count.
+        if (aimStep < aimSteps && aim)
             StartCoroutine("TakeAim");
         else
         {
-            i = 0;
+            aimStep = 0;
             anim.enabled = true;
         }
     }
 
-    int i2;
-    int maxi2 = 10;
+    int putAimStep;
+    int putAimSteps = 10;
     /// <summary>
     /// Mirror of TakeAim: it eases back to posV and stops early if aim is pressed again.
     /// </summary>
@@ -250,12 +251,12 @@ public class ShootWeapon : MonoBehaviour
         transform.localPosition = Vector3.Lerp(transform.localPosition, posV, AimSpeed);
         Shot.transform.position = ShootStartPoint.position;
         yield return aimWait;
-        i2++;
-        if (i2 < maxi2 && !aim)
+        putAimStep++;
+        if (putAimStep < putAimSteps && !aim)
             StartCoroutine("PutAim");
         else
         {
-            i2 = 0;
+            putAimStep = 0;
             anim.enabled = true;
         }
     }
@@ -291,12 +292,12 @@ public class ShootWeapon : MonoBehaviour
 
         bulet.transform.localScale = GlobalMethods.Multiply(bulet.transform.localScale, ShootStartPoint.localScale);
 
-        var n = bulet.GetComponent<BulletScript>();  
-        n.Sender = gameObject;
-        n.nerfTime = BulletNerfTime;
-        n.nerfValue = BulletNerfValue;
-        n.LimitDamage = DamageLimit;
-        n.senderType = BulletScript.SenderType.Player;
+        var bulletScript = bulet.GetComponent<BulletScript>();  
+        bulletScript.Sender = gameObject;
+        bulletScript.nerfTime = BulletNerfTime;
+        bulletScript.nerfValue = BulletNerfValue;
+        bulletScript.LimitDamage = DamageLimit;
+        bulletScript.senderType = BulletScript.SenderType.Player;
 
         HotBar.singleton.SincWeapon();
         // Sprinting widens spread by half (Spread 4 gives 6), whatever the aim state.
@@ -341,10 +342,10 @@ public class ShootWeapon : MonoBehaviour
         
         LoadingTransform.localScale = Vector3.zero + new Vector3(0, yLoading, 0);
         WaitForSeconds wait = new WaitForSeconds(time);
-        for (int _ = 0; _ < step + 1; _++)
+        for (int tick = 0; tick < step + 1; tick++)
         {
             yield return wait;
-            LoadingTransform.localScale = new Vector3(OriginLoadingLength / step * _, yLoading, 0);
+            LoadingTransform.localScale = new Vector3(OriginLoadingLength / step * tick, yLoading, 0);
         }
 
         // Refilling happens only at zero. A partly empty magazine is never topped up.
