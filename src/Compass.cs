@@ -18,9 +18,9 @@ public class Compass : MonoBehaviour
     }
 
     [SerializeField]
-    float y;
+    float sector;
     [SerializeField]
-    int m;
+    int arrowIndex;
     [SerializeField]
     Transform Pointer;
     [SerializeField]
@@ -32,13 +32,13 @@ public class Compass : MonoBehaviour
         Pointer.LookAt(Pole.localPosition);
         // 16 sectors of 22.5 degrees: a yaw of 350 gives 15.6, which rounds to 16 and wraps to
         // arrow 0.
-        y = Pointer.localEulerAngles.y / 22.5f;
-        m = Mathf.RoundToInt(y) % 16;
-        foreach (GameObject x in arrows)
+        sector = Pointer.localEulerAngles.y / 22.5f;
+        arrowIndex = Mathf.RoundToInt(sector) % 16;
+        foreach (GameObject arrow in arrows)
         {
-            x.SetActive(false);
+            arrow.SetActive(false);
         }
-        arrows[m].SetActive(true);
+        arrows[arrowIndex].SetActive(true);
 
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 public class Feed : MonoBehaviour
 {
     public int feed;
-    public int F = 100;
+    public int ticksLeft = 100;
     public float time = 0.25f;
     
     void Start()
@@ -14,11 +14,11 @@ public class Feed : MonoBehaviour
     }
     void GetHunger()
     {
-        // F counts down from 100, so feed drops by one every 100 ticks, or every 25 s at the
-        // default interval.
-        F--;
-        if(F <= 0){
-        F = 100;
+        // ticksLeft counts down from 100, so feed drops by one every 100 ticks, or every 25 s at
+        // the default interval.
+        ticksLeft--;
+        if(ticksLeft <= 0){
+        ticksLeft = 100;
         feed--;
     }
     }

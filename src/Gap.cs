@@ -30,14 +30,14 @@ public class Gap : MonoBehaviour
     {
         yield return new WaitForSeconds(3f);
         WaitForSeconds tick = new WaitForSeconds(1f);
-        // Halves the spawn rate ten times, a second apart, to about 1/1024 of its value, then sets
-        // it to zero.
+        // Halves the spawner's time factor, and with it the wait between spawns, ten times, a second
+        // apart, to about 1/1024, then sets it to zero, which ends spawning.
         for (int i = 0; i < 10; i++)
         {
-            Spawner.singleton.n /= 2f;
+            Spawner.singleton.timeFactor /= 2f;
             yield return tick;
         }
-        Spawner.singleton.n = 0f;
+        Spawner.singleton.timeFactor = 0f;
         Active = false;
 
     }

@@ -32,7 +32,7 @@ public class Spawner : MonoBehaviour
     float r;
 
     bool s = true;
-    public float n = 1;
+    public float timeFactor = 1;
     [SerializeField]float Time;
     public short index;
 
@@ -52,7 +52,7 @@ public class Spawner : MonoBehaviour
         // Shorter gap distance gives a larger divisor and shorter waits: a distance of 75 gives
         // mlt 2, halving Times; the clamp keeps the divisor between 0.15 and 150.
         float mlt = 150 / Mathf.Clamp(Gap.singleton.GetDistance(PlayerController.singleton.transform.position), 1, 1000);
-        Time = Mathf.Clamp(Random.Range(Times.x / mlt, Times.y / mlt), 0, 3f) * n;
+        Time = Mathf.Clamp(Random.Range(Times.x / mlt, Times.y / mlt), 0, 3f) * timeFactor;
 
         // A zero wait ends the loop for good, since no further GetTime is started.
         if (Time == 0) yield break;

@@ -208,15 +208,15 @@ public class ZombieTests
     }
 
     [Fact]
-    public void ItemEightDroppedByTheGapSlowsSpawningTenTimesThenStopsIt()
+    public void ItemEightDroppedByTheGapHalvesTheSpawnWaitTenTimesThenStopsSpawning()
     {
         var play = DropItemEight(new Vector3(0, 6.4f, -25));
-        Assert.Equal(1, Spawner.singleton.n);
+        Assert.Equal(1, Spawner.singleton.timeFactor);
         play.Run("wait 3");
-        Assert.InRange(Spawner.singleton.n, 0.1f, 0.6f);
+        Assert.InRange(Spawner.singleton.timeFactor, 0.1f, 0.6f);
         Assert.True(Gap.singleton.Active);
         play.Run("wait 10");
-        Assert.Equal(0, Spawner.singleton.n);
+        Assert.Equal(0, Spawner.singleton.timeFactor);
         Assert.False(Gap.singleton.Active);
     }
 
@@ -224,7 +224,7 @@ public class ZombieTests
     public void ItemEightDroppedFarFromTheGapChangesNothing()
     {
         var play = DropItemEight(new Vector3(10, 6.4f, -30)).Run("wait 12");
-        Assert.Equal(1, Spawner.singleton.n);
+        Assert.Equal(1, Spawner.singleton.timeFactor);
         Assert.True(Gap.singleton.Active);
     }
 }
