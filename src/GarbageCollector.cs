@@ -25,13 +25,13 @@ public class GarbageCollector : MonoBehaviour
     void Collect()
     {
         // ToArray copies the matches so the loop can null out slots in Enemies while it runs.
-        var items = spawner.Enemies.Where(enemy => !ReferenceEquals(enemy, null) && (player.position - enemy.position).sqrMagnitude >= Distances.y * Distances.y).ToArray();
-        foreach (Transform enemy in items)
+        var farEnemies = spawner.Enemies.Where(enemy => !ReferenceEquals(enemy, null) && (player.position - enemy.position).sqrMagnitude >= Distances.y * Distances.y).ToArray();
+        foreach (Transform enemy in farEnemies)
         {
             spawner.Enemies[System.Array.IndexOf(spawner.Enemies, enemy)] = null;
             short ID = enemy.GetComponent<ZombieHealth>().ID;
-            short SETindex = spawner.GetNextEnemyEmptyIndex(ID);
-            if (ID == 0) spawner.EnemiesCACHEusual[SETindex] = enemy.gameObject; else if (ID == 1) spawner.EnemiesCACHEinfected[SETindex] = enemy.gameObject;
+            short cacheIndex = spawner.GetNextEnemyEmptyIndex(ID);
+            if (ID == 0) spawner.EnemiesCACHEusual[cacheIndex] = enemy.gameObject; else if (ID == 1) spawner.EnemiesCACHEinfected[cacheIndex] = enemy.gameObject;
             enemy.gameObject.SetActive(false);
         }
     }

@@ -384,8 +384,8 @@ public class ZombieAI : MonoBehaviour
             return false;
         }
         // Only layer 12 blocks sight.
-        int LayerMask = 1 << 12; //obstacle
-        if (!Physics.Raycast(rayCaster.position, rayCaster.forward, out RaycastHit hit, SquaredDistance, LayerMask)
+        int obstacleMask = 1 << 12; //obstacle
+        if (!Physics.Raycast(rayCaster.position, rayCaster.forward, out RaycastHit hit, SquaredDistance, obstacleMask)
             || hit.distance * hit.distance > playerDistance * (PlayerController.singleton.sprinting ? runningViewDistanceMod : PlayerController.singleton.crouching ? crouchingViewDistanceMod : 1.0f))
         {
             // The last seen position is recorded only here, and it feeds Respond.

@@ -90,12 +90,12 @@ public class ZombieHealth : MonoBehaviour
         yield return new WaitForSeconds(1.75f);
         // Frees this zombie's slot in the active list before it is cached, so the pool never holds
         // it in both places.
-        int df = System.Array.IndexOf(spawnSystem.Enemies, transform);
-        spawnSystem.Enemies[df] = null;
-        short SETindex = spawnSystem.GetNextEnemyEmptyIndex(ID);
+        int activeIndex = System.Array.IndexOf(spawnSystem.Enemies, transform);
+        spawnSystem.Enemies[activeIndex] = null;
+        short cacheIndex = spawnSystem.GetNextEnemyEmptyIndex(ID);
         // ID 0 goes to the usual cache and ID 1 to the infected cache; any other ID is never
         // cached.
-        if (ID == 0) spawnSystem.EnemiesCACHEusual[SETindex] = gameObject; else if (ID == 1) spawnSystem.EnemiesCACHEinfected[SETindex] = gameObject;
+        if (ID == 0) spawnSystem.EnemiesCACHEusual[cacheIndex] = gameObject; else if (ID == 1) spawnSystem.EnemiesCACHEinfected[cacheIndex] = gameObject;
         // Deactivating first means the resets below act on an inactive object and take effect on
         // the next spawn.
         gameObject.SetActive(false);

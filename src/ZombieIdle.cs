@@ -66,12 +66,12 @@ public class ZombieIdle : MonoBehaviour
     {
         float X;
         float Z;
-        float y;
+        float radius;
         // Mathf.Sin takes radians while Angle and localEulerAngles are in degrees.
         X = Mathf.Sin((Angle + transform.localEulerAngles.y) * Mathf.Deg2Rad);
         Z = Mathf.Cos((Angle + transform.localEulerAngles.y) * Mathf.Deg2Rad);
-        y = UnityEngine.Random.Range(RadiusRange.x, RadiusRange.y);
-        destination = transform.position + new Vector3(X * y, 0f, Z * y);
+        radius = UnityEngine.Random.Range(RadiusRange.x, RadiusRange.y);
+        destination = transform.position + new Vector3(X * radius, 0f, Z * radius);
         NavMeshPath path = new NavMeshPath();
         agent.CalculatePath(destination, path);
         // Only a complete path is accepted; partial and invalid ones are retried.
