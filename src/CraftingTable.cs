@@ -36,15 +36,15 @@ public class CraftingTable : MonoBehaviour
             RaycastHit hit;
             if (ableToOpen && Physics.Raycast(new Vector3(player.position.x, transform.position.y, player.position.z), player.forward, out hit, Distance, (1 << 22)))
             {
-                int mask = 1 << 22;
-                int _mask = 1 << 12;
-                RaycastHit hit1;
-                bool rayhitted1 = Physics.Raycast(new Vector3(player.position.x, transform.position.y, player.position.z), player.forward, out hit1, Distance, _mask);
-                RaycastHit hit2;
-                bool rayhitted2 = Physics.Raycast(new Vector3(player.position.x, transform.position.y, player.position.z), player.forward, out hit2, Distance, mask);
+                int toolMask = 1 << 22;
+                int wallMask = 1 << 12;
+                RaycastHit wallHit;
+                bool wall = Physics.Raycast(new Vector3(player.position.x, transform.position.y, player.position.z), player.forward, out wallHit, Distance, wallMask);
+                RaycastHit toolHit;
+                bool tool = Physics.Raycast(new Vector3(player.position.x, transform.position.y, player.position.z), player.forward, out toolHit, Distance, toolMask);
                 // Opens only when the layer-22 hit is this tool and closer than any layer-12 hit, so
                 // an obstacle in front blocks access.
-                if (rayhitted2 && hit2.transform == transform && (hit1.distance > hit2.distance || !rayhitted1))
+                if (tool && toolHit.transform == transform && (wallHit.distance > toolHit.distance || !wall))
                 {
                     managerSc.ChangeState(type == Type.CraftingTable);
 
