@@ -44,12 +44,7 @@ public class ZombieDrop : MonoBehaviour
     /// </summary>
     private int GetRandomAmount()
     {
-        int[] i = new int[amountChances.Length];
-        for(int j = 0; j < i.Length; j++)
-        {
-            i[j] = j;
-        }
-        return i[GlobalMethods.GetChance(amountChances)];
+        return GlobalMethods.GetChance(amountChances);
     }
     private void Force(Rigidbody drop)
     {
