@@ -5,7 +5,7 @@ public class Container : MonoBehaviour
     public Item[] items = new Item[capacity];
     public int[] amounts = new int[capacity];
     public bool opened;
-    const int capacity = 16;
+    public const int capacity = 16;
     public Transform Containerstuff;
     public bool ableToOpen = false, Destroyable = true;
     public Transform player;
@@ -26,7 +26,7 @@ public class Container : MonoBehaviour
             float distance = toPlayer.sqrMagnitude;
             // Squared distances skip the square root. With Distance 3 a container opens within 3
             // units, because the squared offset is compared against 9.
-            ableToOpen = (distance < Distance * Distance) ? true : false;
+            ableToOpen = distance < Distance * Distance;
             if (ableToOpen && Physics.Raycast(PlayerController.singleton.playerCameraParent.position, PlayerController.singleton.playerCameraParent.forward, Distance, 16384)
             && !ContainerManager.singleton.opened && !ContainerManager.singleton.inv.opened)
             {
@@ -60,7 +60,7 @@ public class Container : MonoBehaviour
     void Destroy()
     {
         // Clearing its slot by ID lets the spawner's GetIndex reuse it.
-        ContainerSpawner.singleton.i--;
+        ContainerSpawner.singleton.index--;
         ContainerSpawner.singleton.containers[ID] = null;
         DestroyParticles.Play();
         // Detached first so the particles keep playing for 3 seconds after the container itself is

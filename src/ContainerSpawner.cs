@@ -18,7 +18,7 @@ public class ContainerSpawner : MonoBehaviour
     public GameObject ManagerObject;
     public Transform ContainerStuff;
     public GameObject[] containers;
-    public int i;
+    public int index;
     public int maxAmount = 4;
     [SerializeField] private ContainerItem[] containerItems;
     int[] chances;
@@ -43,8 +43,8 @@ public class ContainerSpawner : MonoBehaviour
     IEnumerator Wait()
     {
         yield return new WaitForSeconds(6);
-        i = GetIndex();
-        if (i < maxAmount && i != -1) Spawn();
+        index = GetIndex();
+        if (index < maxAmount && index != -1) Spawn();
         else StartCoroutine(Wait());
     }
 
@@ -103,7 +103,7 @@ public class ContainerSpawner : MonoBehaviour
         {
             // Slots are drawn from 0 to 15 and may repeat; a later item then overwrites an earlier
             // one.
-            indexes[i] = Random.Range(0, 16);
+            indexes[i] = Random.Range(0, Container.capacity);
         }
 
         var amounts = new int[itemsamount];
@@ -136,11 +136,11 @@ public class ContainerSpawner : MonoBehaviour
     void ResetContainerScript(Container containerScript, GameObject containerObject)
     {
         containerScript.Containerstuff = ContainerStuff;
-        containerScript.items = new Item[16];
-        containerScript.amounts = new int[16];
+        containerScript.items = new Item[Container.capacity];
+        containerScript.amounts = new int[Container.capacity];
         // ID matches the slot index so Container.Destroy can clear its own entry.
-        containers[i] = containerObject;
-        containerScript.ID = i;
+        containers[index] = containerObject;
+        containerScript.ID = index;
     }
 }
 
