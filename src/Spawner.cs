@@ -29,7 +29,7 @@ public class Spawner : MonoBehaviour
     float x;
     float y;
     float z;
-    float r;
+    float radius;
 
     bool s = true;
     public float timeFactor = 1;
@@ -100,24 +100,24 @@ public class Spawner : MonoBehaviour
 	}
 	public Vector3 GetPosition()
     {
-        float d = Distance.x;
-        if (PlayerHealth.singleton.GetCondition() > 3) d *= 2; 
+        float minDistance = Distance.x;
+        if (PlayerHealth.singleton.GetCondition() > 3) minDistance *= 2; 
 
-        r = Random.Range(d, Distance.y);
+        radius = Random.Range(minDistance, Distance.y);
 
-        // One angle in degrees for x and z, so r is the true distance.
+        // One angle in degrees for x and z, so radius is the true distance.
         float angle = Random.Range(0, 360) * Mathf.Deg2Rad;
-        x = r * Mathf.Sin(angle) + PlayerController.singleton.transform.position.x;
-        z = r * Mathf.Cos(angle) + PlayerController.singleton.transform.position.z;
+        x = radius * Mathf.Sin(angle) + PlayerController.singleton.transform.position.x;
+        z = radius * Mathf.Cos(angle) + PlayerController.singleton.transform.position.z;
 
         // Points closer than Distance.x are rerolled recursively until one lands far enough out.
         if ((PlayerController.singleton.transform.position - new Vector3(x, 1, z)).sqrMagnitude < Distance.x * Distance.x) return GetPosition();
 
-        float h = 17;
+        float height = 17;
 
         // Casts from height 17 against layers 0 and 12, including triggers; no hit, or a hit on
         // layer 12 or a Tree, rerolls the point.
-        Physics.Raycast(new Vector3(x, h, z), Vector3.down, out RaycastHit hit, h + 1, 1 << 0 | 1 << 12, QueryTriggerInteraction.Collide );
+        Physics.Raycast(new Vector3(x, height, z), Vector3.down, out RaycastHit hit, height + 1, 1 << 0 | 1 << 12, QueryTriggerInteraction.Collide );
         if (hit.collider == null || hit.collider.gameObject.layer == 12 || hit.collider.CompareTag("Tree")) return GetPosition();
 
         return new Vector3(x, hit.point.y, z);

@@ -10,7 +10,7 @@ public class VendorManager : MonoBehaviour
     [SerializeField] private short amount;
     [SerializeField] private Transform UpperTrans;
     
-    private int i;
+    private int rowIndex;
 
     public List<GameObject> allTransaction;
     public GameObject InventoryObj;
@@ -60,16 +60,16 @@ public class VendorManager : MonoBehaviour
     public void CreateNextTransaction()
     {
         // Rows stack downward from UpperTrans by step per index.
-        Vector3 place = new Vector3(UpperTrans.position.x, UpperTrans.position.y - step * i);
+        Vector3 place = new Vector3(UpperTrans.position.x, UpperTrans.position.y - step * rowIndex);
 
         var tra = Instantiate(trans, place, Quaternion.identity, Mask.transform);
         allTransaction.Add(tra);
         var transaction = tra.GetComponent<Transaction>();
-        // Every array on the vendor is read at the same index i, so all must be at least as long
-        // as amounts.
-        transaction.CreateTransaction(CurrentVendor.items[i], CurrentVendor.amounts[i], CurrentVendor.costs[i], MoneyObject, CurrentVendor.moneyProducts[i], CurrentVendor.itemCosts[i], CurrentVendor.itemCostsAmounts[i], CurrentVendor.descriptions[i]);  
+        // Every array on the vendor is read at the same index rowIndex, so all must be at least as
+        // long as amounts.
+        transaction.CreateTransaction(CurrentVendor.items[rowIndex], CurrentVendor.amounts[rowIndex], CurrentVendor.costs[rowIndex], MoneyObject, CurrentVendor.moneyProducts[rowIndex], CurrentVendor.itemCosts[rowIndex], CurrentVendor.itemCostsAmounts[rowIndex], CurrentVendor.descriptions[rowIndex]);  
         transaction.transform.localScale = new Vector3(transaction.transform.localScale.x * transaction.transform.parent.parent.localScale.x, transaction.transform.localScale.y, 1);
-        i++;
+        rowIndex++;
     }
 
     public void CreateAllCurrentTransactions()
@@ -79,7 +79,7 @@ public class VendorManager : MonoBehaviour
         {
             CreateNextTransaction();
         }
-        i = 0;
+        rowIndex = 0;
 
         // Four rows fit without scrolling. Each extra row adds 28 units, so 6 rows give (6 − 4) ×
         // 28 − 2 = 54.
@@ -91,10 +91,10 @@ public class VendorManager : MonoBehaviour
 
     public void Clear()
     {
-        foreach(var i in allTransaction)
+        foreach(var row in allTransaction)
         {
-            if(i.gameObject != null)
-                Destroy(i);
+            if(row.gameObject != null)
+                Destroy(row);
         }
         allTransaction.Clear();
     }
